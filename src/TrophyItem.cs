@@ -1,0 +1,8 @@
+/// <summary>
+/// The player's progress on one trophy.
+/// </summary>
+public class TrophyItem
+{
+    public int Value;
+    public bool Completed;
+}
