@@ -121,10 +121,10 @@ public class OptionsWindowUIController : BaseUIController {
 
     private void Refill() {
         // Only the value "match3" counts as the puzzle scene; anything else, including null before
-        // the first OpenForm, takes the else branch. That branch hides Restart, and nothing here
-        // shows it again.
+        // the first OpenForm, takes the else branch.
         if(_currentScene == "match3") {
             ButtonQuit.SetActive(true);
+            ButtonRestart.SetActive(true);
             ButtonCredits.SetActive(false);
         } else {
             ButtonCredits.SetActive(true);

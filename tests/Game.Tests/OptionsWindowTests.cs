@@ -54,12 +54,12 @@ public class OptionsWindowTests : GameTest
         OptionsWindowUIController window = Window;
         Assert.True(Active("ButtonQuit"));
         Assert.False(Active("ButtonCredits"));
-        Assert.False(Active("ButtonRestart"));
+        Assert.True(Active("ButtonRestart"));
 
         GameObject.Find("Checkbox_Animations").GetComponent<Toggle>().isOn = false;
         Click("ModeButton");
         Click("ButtonHelp");
-        window.ButtonRestartOnClick();
+        Click("ButtonRestart");
         Click("ButtonQuit");
         Click("ButtonClose");
         EventManager.OnOpenFormNeededEvent -= Record;
