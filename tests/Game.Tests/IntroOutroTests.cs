@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class IntroOutroTests : GameTest
+{
+    [Fact]
+    public void IntroPlaysSubtitlesAndArtThenRestoresMenuAndBoard()
+    {
+        EventManager.EventHandler record = Events.Add;
+        EventManager.OnIntroOutroShowedEvent += record;
+        IntroScreen.Open(Args("parameter", "intro"));
+        IntroOutroKeeper keeper = GameObject.Find("IntroOutroScreen").GetComponent<IntroOutroKeeper>();
+        GameObject castleParent = keeper.DayCastleObject.transform.parent.gameObject;
+        Assert.Null(GameObject.Find("match_3_main_menu"));
+        Assert.Null(GameObject.FindGameObjectWithTag("Board"));
+        Assert.True(castleParent.activeSelf);
+        Assert.Null(GameObject.Find("ButtonSkip"));
+
+        Wait(1.9f);
+        Assert.Equal("", keeper.AText.text);
+        Wait(0.7f);
+        Assert.Equal(Localer.GetText("intro_0"), keeper.AText.text);
+        Assert.NotNull(GameObject.Find("ButtonSkip"));
+        Wait(14.9f);
+        Assert.Equal(Localer.GetText("intro_1"), keeper.AText.text);
+
+        Wait(25.8f);
+        Assert.True(keeper.RainParticles[0].isPlaying);
+        Assert.True(keeper.LightningParticles[0].isPlaying && keeper.LightningParticles[1].isPlaying);
+        Assert.Equal(keeper.CastleBackSprite, keeper.CastleBack.sprite);
+        Assert.Equal(keeper.CastleTopSprite, keeper.CastleTop.sprite);
+        Assert.InRange(keeper.DayCastleObject.transform.localScale.x, 0.9f, 1f);
+        Wait(5f);
+        Assert.Equal(Localer.GetText("intro_2"), keeper.AText.text);
+        Assert.Single(Events);
+        Assert.Equal("intro", Events[0].Data["parameter"]);
+        Assert.Equal(EIntroOutroState.IntroShowed, Game.Player.IntroOutroState);
+        Assert.NotNull(GameObject.Find("match_3_main_menu"));
+        Assert.NotNull(GameObject.FindGameObjectWithTag("Board"));
+        Assert.False(castleParent.activeSelf);
+        Assert.Null(GameObject.Find("IntroOutroWindow"));
+        EventManager.OnIntroOutroShowedEvent -= record;
+    }
+
+    [Fact]
+    public void SkipEndsAtOnceRestoresSoundAndStopsTheChain()
+    {
+        EventManager.EventHandler record = Events.Add;
+        EventManager.OnIntroOutroShowedEvent += record;
+        IntroScreen.Open(Args("parameter", "outro"));
+        IntroOutroKeeper keeper = GameObject.Find("IntroOutroScreen").GetComponent<IntroOutroKeeper>();
+        Wait(2.1f);
+        MusicManager.Instance.Music.volume = 0f;
+        Button skip = GameObject.Find("ButtonSkip").GetComponent<Button>();
+        skip.Press();
+        skip.Press();
+        Assert.Single(Events);
+        Assert.Equal("outro", Events[0].Data["parameter"]);
+        Assert.Equal(Game.Player.MusicVolume, MusicManager.Instance.Music.volume);
+        Assert.NotNull(GameObject.Find("match_3_main_menu"));
+
+        Wait(1.1f);
+        Assert.Null(GameObject.Find("IntroOutroWindow"));
+        Assert.Equal(0f, keeper.ATextGroup.alpha);
+        Wait(60f);
+        Assert.Single(Events);
+        Assert.Equal(Localer.GetText("outro_0"), keeper.AText.text);
+        Assert.False(keeper.RainParticles[0].isPlaying);
+        EventManager.OnIntroOutroShowedEvent -= record;
+    }
+
+    [Fact]
+    public void CompletionMovesOnlyNoneAndOutroNeeded()
+    {
+        IntroScreen.Open(Args());
+        IntroOutroUIController controller = GameObject.Find("IntroOutroWindow").GetComponent<IntroOutroUIController>();
+        var expected = new Dictionary<EIntroOutroState, EIntroOutroState>
+        {
+            { EIntroOutroState.None, EIntroOutroState.IntroShowed },
+            { EIntroOutroState.NotNeeded, EIntroOutroState.NotNeeded },
+            { EIntroOutroState.IntroShowed, EIntroOutroState.IntroShowed },
+            { EIntroOutroState.OutroNeeded, EIntroOutroState.OutroShowed },
+            { EIntroOutroState.OutroShowed, EIntroOutroState.OutroShowed },
+        };
+        foreach (KeyValuePair<EIntroOutroState, EIntroOutroState> pair in expected)
+        {
+            Game.Player.IntroOutroState = pair.Key;
+            controller.OnIntroOutroCompleted();
+            Assert.Equal(pair.Value, Game.Player.IntroOutroState);
+        }
+    }
+
+    [Fact]
+    public void OutroPlaysEachTimeTheWindowOpens()
+    {
+        OutroScreen.Open(Args());
+        CanvasGroup outro = GameObject.Find("Outro").GetComponent<CanvasGroup>();
+        Assert.Equal(0f, outro.alpha);
+        Wait(3.1f);
+        Assert.Equal(1f, outro.alpha);
+        OutroScreen.Replay(null);
+        Assert.Equal(0f, outro.alpha);
+        Wait(1.5f);
+        Assert.InRange(outro.alpha, 0.4f, 0.6f);
+    }
+}
