@@ -26,7 +26,10 @@ public class BaseUIController : MonoBehaviour
 
     protected virtual void Awake()
     {
-        ReInit();
+        if (!Dynamic)
+        {
+            gameObject.SetActive(false);
+        }
     }
 
     public virtual bool OpenForm(EventData e)

@@ -45,11 +45,9 @@ public static class IntroScreen
         controller.OpenForm(e);
     }
 
-    /// <summary>The window's alpha (all its CanvasGroups, as Unity multiplies them) and the castle's zoom.</summary>
+    /// <summary>The castle's zoom.</summary>
     public static void Show(string[] args)
     {
-        GameObject window = GameObject.Find("IntroOutroWindow");
-        if (window != null) System.Console.WriteLine("window alpha=" + System.Linq.Enumerable.Aggregate(window.GetComponents<CanvasGroup>(), 1f, (a, g) => a * g.alpha).ToString("0.00"));
         GameObject castle = GameObject.Find("DayCastle");
         if (castle != null) System.Console.WriteLine("castle scale=" + castle.transform.localScale.x.ToString("0.00"));
     }
