@@ -135,6 +135,7 @@ public static class Program
     private static object Value(string text)
     {
         if (text == "null") return null;
+        if (text.Length > 1 && text[0] == '"' && text[text.Length - 1] == '"') return text.Substring(1, text.Length - 2);
         if (bool.TryParse(text, out bool b)) return b;
         if (int.TryParse(text, out int i)) return i;
         if (text.Contains(".") && float.TryParse(text, out float f)) return f;

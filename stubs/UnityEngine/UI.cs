@@ -56,9 +56,9 @@ namespace UnityEngine.UI
 
     public class Graphic : Behaviour
     {
-        private Action<float> _fade;
+        [NonSerialized] private Action<float> _fade;
         public Color color = Color.white;
-        public CanvasRenderer canvasRenderer { get; } = new CanvasRenderer();
+        [field: NonSerialized] public CanvasRenderer canvasRenderer { get; } = new CanvasRenderer();
 
         /// <summary>Fades the rendered alpha (not the color) to the target over the duration.</summary>
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
