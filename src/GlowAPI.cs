@@ -252,7 +252,7 @@ public class GlowAPI : MonoBehaviour {
     private System.Collections.IEnumerator UpdateClientName() {
         // An empty id sends no request.
         if (clientServiceId != string.Empty) {
-            string url = "https://api.prod.hatch.live/client-api/1/public/profiles/" + clientServiceId;
+            string url = (Environment.GetEnvironmentVariable("GLOW_PROFILES_URL") ?? "https://api.prod.hatch.live/client-api/1/public/profiles/") + clientServiceId;
             WWW www = new WWW(url);
             yield return www;
             // On a network error nothing is logged, and the previous name is kept.

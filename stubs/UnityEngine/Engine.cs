@@ -234,3 +234,11 @@ namespace UnityEngine
         public bool isDone { get { return _task.IsCompleted; } }
     }
 }
+
+namespace UnityEngine.Assertions
+{
+    /// <summary>Unity's assertions; the game names the namespace but calls none of them.</summary>
+    public static class Assert
+    {
+    }
+}
