@@ -275,7 +275,7 @@ public class FinleyWindowUIController : BaseUIController
         UnityStandardAssets.ImageEffects.BlurOptimized blur = Camera.main.transform.GetComponent<UnityStandardAssets.ImageEffects.BlurOptimized>();
         blur.enabled = true;
         blur.blurSize = 0f;
-        LeanTween.value(Camera.main.gameObject, blur.blurSize, 0f, 1f).setOnUpdate((float val) => {
+        LeanTween.value(Camera.main.gameObject, blur.blurSize, 1f, 1f).setOnUpdate((float val) => {
             blur.blurSize = val;
         }).setOnComplete(() => {blur.enabled = false;}); 
 
