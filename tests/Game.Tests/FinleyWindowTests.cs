@@ -1,27 +1,16 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-public class FinleyWindowTests : GameTest, IDisposable
+public class FinleyWindowTests : GameTest
 {
     private const string Restore = "Pick an upgrade below to start restoring it.";
 
     public FinleyWindowTests()
     {
-        EventManager.OnOpenFormNeededEvent += Events.Add;
-        EventManager.OnTutorSignalEvent += Events.Add;
-        EventManager.OnUISwitchNeededEvent += Events.Add;
-    }
-
-    void IDisposable.Dispose()
-    {
-        EventManager.OnOpenFormNeededEvent -= Events.Add;
-        EventManager.OnTutorSignalEvent -= Events.Add;
-        EventManager.OnUISwitchNeededEvent -= Events.Add;
-        Dispose();
+        Listen("OnOpenFormNeededEvent", "OnTutorSignalEvent", "OnUISwitchNeededEvent");
     }
 
     private static string Bubble()

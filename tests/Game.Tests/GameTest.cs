@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,7 @@ public abstract class GameTest : IDisposable
 {
     private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     protected readonly List<EventData> Events = new List<EventData>();
+    private readonly List<Action> _stopListening = new List<Action>();
 
     protected GameTest()
     {
@@ -37,8 +39,21 @@ public abstract class GameTest : IDisposable
         Host.Run(seconds, Program.FRAME);
     }
 
+    /// <summary>Records the named EventManager events in Events until the test ends.</summary>
+    protected void Listen(params string[] events)
+    {
+        foreach (string name in events)
+        {
+            EventInfo ev = typeof(EventManager).GetEvent(name);
+            EventManager.EventHandler record = Events.Add;
+            ev.AddEventHandler(null, record);
+            _stopListening.Add(() => ev.RemoveEventHandler(null, record));
+        }
+    }
+
     public void Dispose()
     {
+        foreach (Action stop in _stopListening) stop();
         Host.Reset();
         if (Directory.Exists(_dataPath)) Directory.Delete(_dataPath, true);
     }

@@ -8,8 +8,7 @@ public class IntroOutroTests : GameTest
     [Fact]
     public void IntroPlaysSubtitlesAndArtThenRestoresMenuAndBoard()
     {
-        EventManager.EventHandler record = Events.Add;
-        EventManager.OnIntroOutroShowedEvent += record;
+        Listen("OnIntroOutroShowedEvent");
         IntroScreen.Open(Args("parameter", "intro"));
         IntroOutroKeeper keeper = GameObject.Find("IntroOutroScreen").GetComponent<IntroOutroKeeper>();
         GameObject castleParent = keeper.DayCastleObject.transform.parent.gameObject;
@@ -41,14 +40,12 @@ public class IntroOutroTests : GameTest
         Assert.NotNull(GameObject.FindGameObjectWithTag("Board"));
         Assert.False(castleParent.activeSelf);
         Assert.Null(GameObject.Find("IntroOutroWindow"));
-        EventManager.OnIntroOutroShowedEvent -= record;
     }
 
     [Fact]
     public void SkipEndsAtOnceRestoresSoundAndStopsTheChain()
     {
-        EventManager.EventHandler record = Events.Add;
-        EventManager.OnIntroOutroShowedEvent += record;
+        Listen("OnIntroOutroShowedEvent");
         IntroScreen.Open(Args("parameter", "outro"));
         IntroOutroKeeper keeper = GameObject.Find("IntroOutroScreen").GetComponent<IntroOutroKeeper>();
         Wait(2.1f);
@@ -68,7 +65,6 @@ public class IntroOutroTests : GameTest
         Assert.Single(Events);
         Assert.Equal(Localer.GetText("outro_0"), keeper.AText.text);
         Assert.False(keeper.RainParticles[0].isPlaying);
-        EventManager.OnIntroOutroShowedEvent -= record;
     }
 
     [Fact]

@@ -103,10 +103,7 @@ public class ObstacleDockTests : GameTest
     [Fact]
     public void UsedItemsFlyAndRaiseTheirEventsWhenTheyLand()
     {
-        EventManager.OnPlayObstacleUnlockAnimEvent += Events.Add;
-        EventManager.OnUsePowerupAfterItemAnimEvent += Events.Add;
-        EventManager.OnUnlockGemLockersEvent += Events.Add;
-        EventManager.OnTryUnlockCaveEvent += Events.Add;
+        Listen("OnPlayObstacleUnlockAnimEvent", "OnUsePowerupAfterItemAnimEvent", "OnUnlockGemLockersEvent", "OnTryUnlockCaveEvent");
         DockScreen.Open(Args());
         foreach (string item in new[] { "OB_doorkey", "treasure_map", "Insta_tornado", "circle_gem" }) Collect(item);
         Wait(1.1f);
@@ -135,10 +132,6 @@ public class ObstacleDockTests : GameTest
         Assert.Equal(1, Events[1].Data["obstacleId"]);
         Assert.Equal("Insta_tornado", Events[2].Data["instaPowerupItem"]);
         Assert.Equal("3:4", Events[3].Data["start_cell"]);
-        EventManager.OnPlayObstacleUnlockAnimEvent -= Events.Add;
-        EventManager.OnUsePowerupAfterItemAnimEvent -= Events.Add;
-        EventManager.OnUnlockGemLockersEvent -= Events.Add;
-        EventManager.OnTryUnlockCaveEvent -= Events.Add;
     }
 
     [Fact]

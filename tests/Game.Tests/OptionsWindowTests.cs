@@ -19,11 +19,6 @@ public class OptionsWindowTests : GameTest
         return HelperFunctions.GetChildGameObject(Window.gameObject, name).activeSelf;
     }
 
-    private void Record(EventData e)
-    {
-        Events.Add(e);
-    }
-
     [Fact]
     public void OptionsShowSavedSettingsStoreChangesAndOpenCredits()
     {
@@ -47,8 +42,7 @@ public class OptionsWindowTests : GameTest
     [Fact]
     public void InMatch3ButtonsAskForFormsAndTheBoardHearsAnimations()
     {
-        EventManager.OnOpenFormNeededEvent += Record;
-        EventManager.OnUpdateAnimationsShowing += Record;
+        Listen("OnOpenFormNeededEvent", "OnUpdateAnimationsShowing");
         Game.Player.SavedLevel = 1;
         OptionsScreen.Open(Args("scene", "match3"));
         OptionsWindowUIController window = Window;
@@ -62,8 +56,6 @@ public class OptionsWindowTests : GameTest
         Click("ButtonRestart");
         Click("ButtonQuit");
         Click("ButtonClose");
-        EventManager.OnOpenFormNeededEvent -= Record;
-        EventManager.OnUpdateAnimationsShowing -= Record;
 
         Assert.Equal(false, Events[0].Data["s"]);
         Assert.Equal("relaxed_mode", Events[1].Data["type"]);
@@ -82,13 +74,12 @@ public class OptionsWindowTests : GameTest
     [Fact]
     public void ElsewhereModeFlipsAndClosingAfterAChangeClearsTheSavedLevel()
     {
-        EventManager.OnUpdateAnimationsShowing += Record;
+        Listen("OnUpdateAnimationsShowing");
         Game.Player.SavedLevel = 1;
         OptionsScreen.Open(Args("scene", "castle"));
         OptionsWindowUIController window = Window;
         Assert.False(Active("ButtonQuit") || Active("ButtonRestart"));
         GameObject.Find("Checkbox_Animations").GetComponent<Toggle>().isOn = false;
-        EventManager.OnUpdateAnimationsShowing -= Record;
         Assert.Empty(Events);
 
         Click("ModeButton");

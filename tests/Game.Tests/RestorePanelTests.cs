@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -94,8 +93,7 @@ public class RestorePanelTests : GameTest
     [Fact]
     public void WithoutEnoughGoldTheCardShakesAndNothingChanges()
     {
-        var states = new List<object>();
-        EventManager.OnChangeUpgradeVariantNeededEvent += e => states.Add(e.Data["state"]);
+        Listen("OnChangeUpgradeVariantNeededEvent");
         RestoreScreen.Open(Args("gold", "50"));
         Press("item_0/Icon");
         Press("ButtonBuy");
@@ -106,7 +104,7 @@ public class RestorePanelTests : GameTest
         Assert.False(RestorePanel.InUnchaining);
 
         Game.EventManager.CallOnConfirmUpgradeEvent(new EventData("OnConfirmUpgradeEvent"));
-        Assert.Equal(new object[] { "f", "s" }, states);
+        Assert.Equal(new object[] { "f", "s" }, Events.Select(e => e.Data["state"]));
         Assert.Equal(0, Game.Player.Upgrades["gate"]);
     }
 }
