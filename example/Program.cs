@@ -153,6 +153,7 @@ public static class Program
     {
         var info = new List<string>();
         GameObject go = t.gameObject;
+        if (go.GetComponent<Cell>() != null) return; // the board's cells: the board screen prints them as a grid
         if (t.localPosition != Vector3.zero) info.Add("pos=" + t.localPosition);
         Text text = go.GetComponent<Text>();
         if (text != null) info.Add("text=\"" + text.text + "\" alpha=" + Math.Round(text.color.a, 2));

@@ -1,0 +1,7 @@
+/// <summary>
+/// A cave area's state.
+/// </summary>
+public class CaveData
+{
+    public bool IsCave;
+}
