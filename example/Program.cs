@@ -131,10 +131,11 @@ public static class Program
         return args.Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
     }
 
-    /// <summary>A typed value: true/false, a whole number, a number with a point, "x,y,z", null, or text.</summary>
+    /// <summary>A typed value: true/false, a whole number, a number with a point, "x,y,z", null, or text ("quoted" stays text).</summary>
     private static object Value(string text)
     {
         if (text == "null") return null;
+        if (text.Length > 1 && text[0] == '"' && text[text.Length - 1] == '"') return text.Substring(1, text.Length - 2);
         if (bool.TryParse(text, out bool b)) return b;
         if (int.TryParse(text, out int i)) return i;
         if (text.Contains(".") && float.TryParse(text, out float f)) return f;

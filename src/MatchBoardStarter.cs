@@ -28,6 +28,8 @@ public class MatchBoardStarter : MonoBehaviour
         Board.AddBoardStrategy(new LevelBoardStrategy());
         Board.Init(map, Camera.main, Canvas);
         Board.UpdateAnimationsShowing();
+        Board.TryInitMovesCounter(null);
+        Board.TryInitResourcesCounter(null);
         EventManager.OnUpdateAnimationsShowing += OnUpdateAnimationsShowing;
     }
 

@@ -9,6 +9,8 @@ using UnityEngine;
 /// </summary>
 public class MatchStrategy
 {
+    private const float BLOW_DELAY = 0.5f;
+
     /// <summary>
     /// At the level's start a chip drops into its cell from just above.
     /// </summary>
@@ -251,11 +253,14 @@ public class MatchStrategy
         return GetGlowingChips(board).Count > 0;
     }
 
+    /// <summary>
+    /// Each glowing chip left goes off a moment later, through the board's actions.
+    /// </summary>
     public void BlowAllBombsBeforeFinish(MatchBoard board)
     {
         foreach (Cell cell in GetGlowingChips(board))
         {
-            board.BlowSpecialChip(cell);
+            board.AddParalelAction(new ExecuteAction(delegate { board.BlowSpecialChip(cell); }, BLOW_DELAY));
         }
     }
 

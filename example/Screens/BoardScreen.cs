@@ -1,5 +1,6 @@
-// The match-3 scene: the main camera, the canvas and the board's start, which loads the player's
-// level. Keys: level=N, seed=N (the chips' colours; 1 by default).
+// The match-3 scene: the main camera, the canvas with the match-3 main menu (moves left, gold) and
+// the board's start, which loads the player's level. Keys: level=N, relaxed=true, seed=N (the
+// chips' colours; 1 by default).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,11 +12,15 @@ public static class BoardScreen
     {
         Player player = Singleton<GameManager>.Instance.Player;
         if (args.ContainsKey("level")) player.CurrentLevelNumber = int.Parse(args["level"]);
+        if (args.ContainsKey("relaxed")) player.RelaxedMode = bool.Parse(args["relaxed"]);
         UnityEngine.Random.InitState(args.ContainsKey("seed") ? int.Parse(args["seed"]) : 1);
         Host.Register("BoardEffects/BaseTile_tutor_8_outlinr", new GameObject("BaseTile_tutor_8_outlinr"));
 
-        var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+        new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
         GameObject canvas = Scene.Root("Canvas", typeof(Canvas));
+        GameObject menu = Scene.Node(UIConsts.FORM_ID.MATCH3_MAIN_MENU, canvas.transform);
+        Scene.Node("MovesCounter", menu.transform, typeof(MovesCounter)).GetComponent<MovesCounter>().MovesText = Scene.Text("MovesText", menu.transform.Find("MovesCounter"));
+        Scene.Node("ResourcesDock", menu.transform, typeof(ResourcesDock)).GetComponent<ResourcesDock>().GoldText = Scene.Text("GoldText", menu.transform.Find("ResourcesDock"));
         GameObject start = Scene.Root("MatchBoard", typeof(MatchBoardStarter));
         start.GetComponent<MatchBoardStarter>().Canvas = canvas.GetComponent<Canvas>();
         Scene.Activate(canvas);
@@ -33,6 +38,24 @@ public static class BoardScreen
     public static void Cell(string[] args)
     {
         Program.Tap(Camera.main.WorldToScreenPoint(Board.GetCell(int.Parse(args[0]), int.Parse(args[1])).transform.position));
+    }
+
+    /// <summary>The next area, as the level map's choice of an area would.</summary>
+    public static void Next(string[] args)
+    {
+        Board.GoToNextArea();
+    }
+
+    /// <summary>The game's save of the level, as on leaving it.</summary>
+    public static void Save(string[] args)
+    {
+        Board.SaveCurrentLevel();
+    }
+
+    /// <summary>The debug key's move: a swap that matches.</summary>
+    public static void Cheat(string[] args)
+    {
+        Board.MatchOnCheat();
     }
 
     /// <summary>The grid: a chip letter (R G B Y P, X bomb, A amphora, _ a place waiting) and

@@ -1,10 +1,29 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-public class MatchBoardTests : GameTest
+public class MatchBoardTests : GameTest, IDisposable
 {
+    public MatchBoardTests()
+    {
+        EventManager.OnOpenFormNeededEvent += Events.Add;
+        EventManager.OnObstacleItemSaveLoadEvent += Events.Add;
+        EventManager.OnShowLevelTilesClearedNotify += Events.Add;
+        EventManager.OnChangeBoardUIEvent += Events.Add;
+    }
+
+    public new void Dispose()
+    {
+        EventManager.OnOpenFormNeededEvent -= Events.Add;
+        EventManager.OnObstacleItemSaveLoadEvent -= Events.Add;
+        EventManager.OnShowLevelTilesClearedNotify -= Events.Add;
+        EventManager.OnChangeBoardUIEvent -= Events.Add;
+        base.Dispose();
+    }
+
     /// <summary>Records the board's matches, as a strategy of its own.</summary>
     private class Recorder : IBoardStrategy
     {
@@ -21,18 +40,43 @@ public class MatchBoardTests : GameTest
         get { return BoardScreen.Board; }
     }
 
-    /// <summary>Opens the board, then colours its plain chips in pairs along the rows, one colour on
-    /// each row down: no run, and swaps that make one ((4,y) with (4,y-1) runs row y's cells 2-4).</summary>
     private static Recorder Open(params string[] args)
     {
         BoardScreen.Open(Args(args));
+        Fill();
+        var recorder = new Recorder();
+        Board.AddBoardStrategy(recorder);
+        return recorder;
+    }
+
+    /// <summary>Colours the plain chips in pairs along the rows, one colour on each row down: no run,
+    /// and swaps that make one ((4,y) with (4,y-1) runs row y's cells 2-4).</summary>
+    private static void Fill()
+    {
         foreach (Cell cell in AllCells().Where(c => c.AreaIndex >= 0 && c.ChipType > ChipType.CT_TopLeft && c.ChipType < ChipType.CT_HyperCube))
         {
             Set(cell.BoardPos.x, cell.BoardPos.y, (cell.BoardPos.x / 2 + cell.BoardPos.y) % 5);
         }
-        var recorder = new Recorder();
-        Board.AddBoardStrategy(recorder);
-        return recorder;
+    }
+
+    /// <summary>Clears the level's tiles but the one at (4,3), as matches would have.</summary>
+    private static void ClearTilesButOne()
+    {
+        foreach (Cell cell in AllCells().Where(c => c.TileType == TileType.TT_LevelTile && !(c.BoardPos.x == 4 && c.BoardPos.y == 3)))
+        {
+            cell.TileType = TileType.TT_None;
+            cell.UpdateTileObject();
+        }
+    }
+
+    private static void WaitFor(Func<bool> done)
+    {
+        for (int i = 0; i < 300 && !done(); i++) Wait(Program.FRAME);
+    }
+
+    private bool Raised(string name, string key, object value)
+    {
+        return Events.Any(e => e.Name == name && e.Data.ContainsKey(key) && Equals(e.Data[key], value));
     }
 
     private static IEnumerable<Cell> AllCells()
@@ -130,5 +174,146 @@ public class MatchBoardTests : GameTest
         Assert.Equal("5,5", Cells(new[] { Board.GetSelectCell() }));
         Board.MouseState.MouseDown(Vector2.zero, 1);
         Assert.Null(Board.GetSelectCell());
+    }
+
+    [Fact]
+    public void ClearingTheLastLevelTileBlowsTheBombFirstThenWinsTheLevel()
+    {
+        Open();
+        ClearTilesButOne();
+        Swap(4, 3, 4, 2);
+        WaitFor(() => Board.BoardState != GameBoardState.GBS_Play);
+
+        Assert.Equal(GameBoardState.GBS_BlowingAllBeforeFinish, Board.BoardState);
+        Assert.Equal(ChipType.CT_Bomb, Board.GetCell(7, 7).ChipType);
+        Assert.True(Game.Player.LastLevelWinTrigger);
+        Wait(3f);
+        Assert.Equal(GameBoardState.GBS_Win, Board.BoardState);
+        Assert.NotEqual(ChipType.CT_Bomb, Board.GetCell(7, 7).ChipType);
+        Assert.Equal(2, Game.Player.CurrentLevelNumber);
+        Assert.Equal(2, Settings.Load(Game.GameData).User.CurrentLevelNumber);
+    }
+
+    [Fact]
+    public void RelaxedModeTakesNoMoveAndALevelOutOfMovesIsLost()
+    {
+        Open();
+        Game.Player.SavedLevel = 1;
+        Game.Player.MatchBoardData.MoveCount = 1;
+        Game.Player.RelaxedMode = true;
+        Swap(4, 3, 4, 2);
+        Wait(3f);
+        Assert.Equal(1, Game.Player.MatchBoardData.MoveCount);
+        Assert.Equal(GameBoardState.GBS_Play, Board.BoardState);
+
+        Game.Player.RelaxedMode = false;
+        Fill();
+        Swap(4, 3, 4, 2);
+        Assert.Equal("0", GameObject.Find("MovesText").GetComponent<Text>().text);
+        WaitFor(() => Board.BoardState != GameBoardState.GBS_Play);
+        Assert.Equal(GameBoardState.GBS_Failed, Board.BoardState);
+        Assert.Equal(1, Game.Player.SavedLevel);
+        Wait(1f);
+        Assert.Equal(-1, Game.Player.SavedLevel);
+        Assert.Equal(1, Game.Player.CurrentLevelNumber);
+    }
+
+    [Fact]
+    public void AnUnfinishedCaveHoldsTheWinBackUntilItIsCompleted()
+    {
+        Open();
+        Board.MatchBoardData.BadgeStatistic.CaveState = ECaveState.NotVisited;
+        ClearTilesButOne();
+        Set(7, 7, 0);
+        Swap(4, 3, 4, 2);
+        Wait(4f);
+        Assert.Equal(GameBoardState.GBS_LevelTilesCleared, Board.BoardState);
+        Assert.False(Game.Player.LastLevelWinTrigger);
+
+        Board.MatchBoardData.BadgeStatistic.CaveState = ECaveState.Completed;
+        Board.UpdateBoardStatistic();
+        Assert.Equal(GameBoardState.GBS_Win, Board.BoardState);
+        Wait(1f);
+        Assert.Equal(2, Game.Player.CurrentLevelNumber);
+    }
+
+    [Fact]
+    public void AClearedAreaIsNotedAndTheCameraMovesOnToTheNext()
+    {
+        Open("level", "3");
+        Board.GetCell(5, 5).TileType = TileType.TT_None;
+        Swap(4, 3, 4, 2);
+        Wait(3f);
+        Assert.True(Raised("OnShowLevelTilesClearedNotify", "Type", ClearedTilesNotification.NotifyType.BoardCleared));
+        Assert.Equal(GameBoardState.GBS_Play, Board.BoardState);
+
+        BoardScreen.Next(null);
+        Assert.True(Raised("OnChangeBoardUIEvent", "areaIndex", 1));
+        Wait(1.2f);
+        Assert.Equal(Board.GetCell(12, 4).transform.position.x, Camera.main.transform.position.x, 2);
+        Assert.Equal(new Vector4(8f, 0f, 16f, 8f), Board.ActiveRect);
+    }
+
+    [Fact]
+    public void ATutorialDueAtItsLevelAndMovesIsAskedForAndShowsItsArrowOnTheSignal()
+    {
+        Open("level", "2");
+        // The last tutorial check comes 10 s in; two swaps on level 2 then ask for the fog's one.
+        Wait(9.5f);
+        Swap(7, 1, 7, 2);
+        Wait(0.5f);
+        Swap(7, 1, 7, 2);
+        Wait(0.5f);
+        Assert.True(Raised("OnOpenFormNeededEvent", "id", "48"));
+
+        var signal = new EventData("OnTutorSignalEvent");
+        signal.Data["id"] = -42;
+        signal.Data["arrow_to"] = "48";
+        Game.EventManager.CallOnTutorSignalEvent(signal);
+        Assert.True(Board.GetCell(2, 2).transform.Find("arrow_at_fog").gameObject.activeSelf);
+        var close = new EventData("OnCloseTutorClickedEvent");
+        close.Data["id"] = "48";
+        Game.EventManager.CallOnCloseTutorClickedEvent(close);
+        Wait(1f);
+        Assert.Null(Board.GetCell(2, 2).transform.Find("arrow_at_fog"));
+
+        Board.ShowHintForTutor8(1);
+        Assert.NotNull(Board.GetCell(4, 4).transform.Find("tutor_8_effect"));
+        Board.ShowHintForTutor8(0);
+        Wait(0.1f);
+        Assert.Null(Board.GetCell(4, 4).transform.Find("tutor_8_effect"));
+    }
+
+    [Fact]
+    public void TheMenuFollowsTheMovesAndASavedLevelLoadsItsItemsAgain()
+    {
+        Open();
+        Game.Player.Gold = 7;
+        Board.TryInitResourcesCounter(null);
+        Assert.Equal("20", GameObject.Find("MovesText").GetComponent<Text>().text);
+        Assert.Equal("7", GameObject.Find("GoldText").GetComponent<Text>().text);
+        Swap(4, 3, 4, 2);
+        Assert.Equal("19", GameObject.Find("MovesText").GetComponent<Text>().text);
+
+        Board.SaveCurrentLevel();
+        Assert.True(Raised("OnObstacleItemSaveLoadEvent", "Save", true));
+        Host.Reset();
+        BoardScreen.Open(Args());
+        Assert.True(Raised("OnObstacleItemSaveLoadEvent", "Load", true));
+        Assert.Equal(new Vector4(0f, 0f, 8f, 8f), Board.ActiveRect);
+    }
+
+    [Fact]
+    public void ThreeMatchesWithinFiveSecondsWinTheTrophy()
+    {
+        Open();
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.False(Game.Player.TrophiesItems[ETrophyType.MakeXMatchesIn5Seconds].Completed);
+            Fill();
+            Swap(4, 3, 4, 2);
+            Wait(1.5f);
+        }
+        Assert.True(Game.Player.TrophiesItems[ETrophyType.MakeXMatchesIn5Seconds].Completed);
     }
 }
