@@ -131,7 +131,7 @@ public static class Program
         return args.Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
     }
 
-    /// <summary>A typed value: true/false, a whole number, a number with a point, "x,y,z", null, or text.</summary>
+    /// <summary>A typed value: true/false, a whole number, a number with a point, "x,y,z", null, or text ("quoted" stays text).</summary>
     private static object Value(string text)
     {
         if (text == "null") return null;
@@ -154,6 +154,7 @@ public static class Program
     {
         var info = new List<string>();
         GameObject go = t.gameObject;
+        if (go.GetComponent<Cell>() != null) return; // the board's cells: the board screen prints them as a grid
         if (t.localPosition != Vector3.zero) info.Add("pos=" + t.localPosition);
         Text text = go.GetComponent<Text>();
         if (text != null) info.Add("text=\"" + text.text + "\" alpha=" + Math.Round(text.color.a, 2));
