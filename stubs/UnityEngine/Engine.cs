@@ -31,7 +31,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetMouseButtonDown(int button) { return down.Contains(button); }
         public static Touch[] touches { get { return touchList.ToArray(); } }
-        public static int touchCount { get { return touchList.Count; } }
 
         internal static void EndFrame()
         {
@@ -159,8 +158,6 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class Sprite : Object
@@ -174,7 +171,6 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public string sortingLayerName = "Default";
-        public int sortingOrder;
     }
 
     public class AudioClip : Object

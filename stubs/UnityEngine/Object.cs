@@ -130,7 +130,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
 
-        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>()
         {
@@ -189,7 +188,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
         public void SendMessageUpwards(string methodName, object value = null) { gameObject.SendMessageUpwards(methodName, value); }
@@ -198,7 +196,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -237,8 +234,6 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines.Where(c => c.methodName == methodName).ToList()) co.Stop();
         }
 
-        public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines.ToList()) co.Stop();
@@ -249,14 +244,6 @@ namespace UnityEngine
             invokes.Add(new KeyValuePair<string, float>(methodName, time));
         }
 
-        public void CancelInvoke(string methodName)
-        {
-            invokes.RemoveAll(i => i.Key == methodName);
-        }
-
-        public bool IsInvoking(string methodName) { return invokes.Any(i => i.Key == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>A running coroutine: a stack of nested iterators and what the top one waits for.</summary>

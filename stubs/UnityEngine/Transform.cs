@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Quaternion rotation { get; set; } = Quaternion.identity;
 
         public Transform parent
         {
@@ -21,7 +20,6 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
         public int childCount { get { return _children.Count; } }
         public Transform GetChild(int index) { return _children[index]; }
         public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
@@ -66,7 +64,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { Move(0); }
         public void SetAsLastSibling() { Move(_parent == null ? 0 : _parent._children.Count - 1); }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
 
         private void Move(int index)
         {
@@ -93,7 +90,6 @@ namespace UnityEngine
         {
             localPosition = other.localPosition;
             localScale = other.localScale;
-            rotation = other.rotation;
         }
     }
 

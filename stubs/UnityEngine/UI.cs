@@ -18,7 +18,6 @@ namespace UnityEngine.Events
     {
         private List<UnityAction> _calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { _calls.Add(call); }
-        public void RemoveListener(UnityAction call) { _calls.Remove(call); }
         public void Invoke() { foreach (UnityAction call in _calls.ToArray()) call(); }
 
         internal override UnityEventBase Copy()
@@ -33,7 +32,6 @@ namespace UnityEngine.Events
     {
         private List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { _calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { _calls.Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in _calls.ToArray()) call(arg0); }
 
         internal override UnityEventBase Copy()
