@@ -90,4 +90,21 @@ public class SmallJobsTests : GameTest
         Assert.Null(default(LeaderboardData).Name);
         Assert.Equal(ETrophyType.None, default(ETrophyType));
     }
+
+    [Fact]
+    public void WithTutorialsOffOnlyAForcedTutorialIsAskedFor()
+    {
+        Listen("OnOpenFormNeededEvent");
+        Game.Settings.SetTutorials(false);
+        Game.ShowTutorial("3", false);
+        Assert.Empty(Events);
+        Assert.False(Game.Player.IsTutorialShowed("3"));
+
+        Game.ShowTutorialDelayed("4", 0.5f, true);
+        Wait(0.4f);
+        Assert.Empty(Events);
+        Wait(0.2f);
+        Assert.Equal("4", Assert.Single(Events).Data["id"]);
+        Assert.True(Game.Player.IsTutorialShowed("4"));
+    }
 }
