@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Two neighbouring chips trade places, their cells locked meanwhile. A reverting swap goes there and
-/// back and leaves the board as it was; a real one swaps the chips and asks the board for a refresh
-/// (a human one when the player made it).
+/// back and leaves the chips as they were; a real one swaps them. Both ask the board for a refresh
+/// (a human one for the player's real swap), since a run may have formed while the cells were locked.
 /// </summary>
 public class CCellSwapAction : ZAction
 {
@@ -57,8 +57,8 @@ public class CCellSwapAction : ZAction
             {
                 _board.JustSwapedCells.Add(_cell1);
             }
-            _board.SetMustRefresh(_cell1.AreaIndex, _human ? RefreshType.RT_Humman : RefreshType.RT_Normal);
         }
+        _board.SetMustRefresh(_cell1.AreaIndex, _human && !_revert ? RefreshType.RT_Humman : RefreshType.RT_Normal);
         _cell1.UpdateChipObject();
         _cell2.UpdateChipObject();
     }

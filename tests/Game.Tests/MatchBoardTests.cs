@@ -168,6 +168,14 @@ public class MatchBoardTests : GameTest, IDisposable
         Assert.Equal(20, Game.Player.MatchBoardData.MoveCount);
         Assert.Empty(recorder.Matches);
 
+        // A run that a swap completes while a swap going back holds one of its chips is matched
+        // once that chip is back.
+        Swap(4, 3, 4, 2);
+        Swap(2, 3, 2, 4);
+        Wait(3f);
+        Assert.Equal("RT_Normal:2,3 3,3 4,3", recorder.Matches[0]);
+        Assert.Equal("", Runs(true));
+
         BoardScreen.Cell(new[] { "1", "1" });
         Assert.Equal("1,1", Cells(new[] { Board.GetSelectCell() }));
         BoardScreen.Cell(new[] { "5", "5" });
