@@ -2,8 +2,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The game's rules around the board: play starts once the level is checked; a cleared level is won
-/// and the next one is the player's; a level out of moves is lost with its save; the level's save
-/// carries the collected items (OnObstacleItemSaveLoadEvent).
+/// and the next one is the player's; a level won or out of moves loses its save; the level's save
+/// carries the collected items (OnObstacleItemSaveLoadEvent), the moves left, the active area and
+/// the cells, and a saved level resumes from it.
 /// </summary>
 public class LevelBoardStrategy : IBoardStrategy
 {
@@ -12,9 +13,20 @@ public class LevelBoardStrategy : IBoardStrategy
         if (Singleton<GameManager>.Instance.Player.IsCurrentLevelSaved())
         {
             RaiseSaveLoad("Load");
+            SavedLevelData saved = Singleton<GameManager>.Instance.Player.SavedLevelData;
+            board.MatchBoardData.MoveCount = saved.MoveCount;
+            for (int i = 0; i < saved.Chips.Count; i++)
+            {
+                Cell cell = board.GetCell(i % board.MapData.Width, i / board.MapData.Width);
+                cell.ChipType = saved.Chips[i];
+                cell.TileType = saved.Tiles[i];
+                cell.CellType = saved.CellTypes[i];
+                cell.UpdateChipObject();
+                cell.UpdateTileObject();
+            }
             // MatchBoard places the camera only for a level without a save: a saved one resumes on
-            // its first area.
-            board.MoveCameraToArea(0, false);
+            // its saved area.
+            board.MoveCameraToArea(saved.ActiveArea, false);
         }
     }
 
@@ -40,6 +52,7 @@ public class LevelBoardStrategy : IBoardStrategy
         else if (type == BoardValueType.BVT_AllLevelStuffCleared)
         {
             Singleton<GameManager>.Instance.Player.CurrentLevelNumber++;
+            Singleton<GameManager>.Instance.Player.ClearSavedLevel();
             Singleton<GameManager>.Instance.Settings.Save(false);
         }
         else if (type == BoardValueType.BVT_OutOfMoves)
@@ -50,6 +63,19 @@ public class LevelBoardStrategy : IBoardStrategy
         else if (type == BoardValueType.BVT_SaveLevel)
         {
             RaiseSaveLoad("Save");
+            SavedLevelData saved = Singleton<GameManager>.Instance.Player.SavedLevelData;
+            saved.MoveCount = board.MatchBoardData.MoveCount;
+            saved.ActiveArea = board.MatchBoardData.ActiveArea;
+            for (int y = 0; y < board.MapData.Height; y++)
+            {
+                for (int x = 0; x < board.MapData.Width; x++)
+                {
+                    Cell cell = board.GetCell(x, y);
+                    saved.Chips.Add(cell.ChipType);
+                    saved.Tiles.Add(cell.TileType);
+                    saved.CellTypes.Add(cell.CellType);
+                }
+            }
             Singleton<GameManager>.Instance.Settings.Save(false);
         }
     }

@@ -1,5 +1,5 @@
-// The match-3 scene: the main camera, the canvas with the match-3 main menu (moves left, gold) and
-// the board's start, which loads the player's level. Keys: level=N, relaxed=true, seed=N (the
+// The match-3 scene: the main camera, the canvas with the match-3 main menu (moves left, gold, the
+// obstacle items dock) and the board's start, which loads the player's level. Keys: level=N, relaxed=true, seed=N (the
 // chips' colours; 1 by default).
 using System;
 using System.Collections.Generic;
@@ -21,6 +21,7 @@ public static class BoardScreen
         GameObject menu = Scene.Node(UIConsts.FORM_ID.MATCH3_MAIN_MENU, canvas.transform);
         Scene.Node("MovesCounter", menu.transform, typeof(MovesCounter)).GetComponent<MovesCounter>().MovesText = Scene.Text("MovesText", menu.transform.Find("MovesCounter"));
         Scene.Node("ResourcesDock", menu.transform, typeof(ResourcesDock)).GetComponent<ResourcesDock>().GoldText = Scene.Text("GoldText", menu.transform.Find("ResourcesDock"));
+        Scene.Activate(DockScreen.Dock(menu.transform));
         GameObject start = Scene.Root("MatchBoard", typeof(MatchBoardStarter));
         start.GetComponent<MatchBoardStarter>().Canvas = canvas.GetComponent<Canvas>();
         Scene.Activate(canvas);
@@ -50,6 +51,12 @@ public static class BoardScreen
     public static void Save(string[] args)
     {
         Board.SaveCurrentLevel();
+    }
+
+    /// <summary>The board's part for the dock: "add &lt;item&gt; [n]" as on the dock screen.</summary>
+    public static void Add(string[] args)
+    {
+        DockScreen.Add(args);
     }
 
     /// <summary>The debug key's move: a swap that matches.</summary>

@@ -188,6 +188,7 @@ public class MatchBoardTests : GameTest, IDisposable
     public void ClearingTheLastLevelTileBlowsTheBombFirstThenWinsTheLevel()
     {
         Open();
+        Game.Player.SavedLevel = 1;
         ClearTilesButOne();
         Swap(4, 3, 4, 2);
         WaitFor(() => Board.BoardState != GameBoardState.GBS_Play);
@@ -200,6 +201,7 @@ public class MatchBoardTests : GameTest, IDisposable
         Assert.NotEqual(ChipType.CT_Bomb, Board.GetCell(7, 7).ChipType);
         Assert.Equal(2, Game.Player.CurrentLevelNumber);
         Assert.Equal(2, Settings.Load(Game.GameData).User.CurrentLevelNumber);
+        Assert.Equal(-1, Game.Player.SavedLevel);
     }
 
     [Fact]
@@ -293,7 +295,7 @@ public class MatchBoardTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void TheMenuFollowsTheMovesAndASavedLevelLoadsItsItemsAgain()
+    public void TheMenuFollowsTheMovesAndASavedLevelResumesWithItsGridAndItems()
     {
         Open();
         Game.Player.Gold = 7;
@@ -302,6 +304,14 @@ public class MatchBoardTests : GameTest, IDisposable
         Assert.Equal("7", GameObject.Find("GoldText").GetComponent<Text>().text);
         Swap(4, 3, 4, 2);
         Assert.Equal("19", GameObject.Find("MovesText").GetComponent<Text>().text);
+        Wait(2f);
+        DockScreen.Add(new[] { "Insta_fire" });
+        var collected = new EventData("OnObstacleItemCollectedEvent");
+        collected.Data["itemName"] = "Insta_fire";
+        collected.Data["x"] = 0f;
+        collected.Data["y"] = 0f;
+        Game.EventManager.CallOnObstacleItemCollectedEvent(collected);
+        string grid = Grid();
 
         Board.SaveCurrentLevel();
         Assert.True(Raised("OnObstacleItemSaveLoadEvent", "Save", true));
@@ -309,6 +319,15 @@ public class MatchBoardTests : GameTest, IDisposable
         BoardScreen.Open(Args());
         Assert.True(Raised("OnObstacleItemSaveLoadEvent", "Load", true));
         Assert.Equal(new Vector4(0f, 0f, 8f, 8f), Board.ActiveRect);
+        Assert.Equal(19, Board.MatchBoardData.MoveCount);
+        Assert.Equal(grid, Grid());
+        Assert.Equal(1, Game.Player.GetObstcleItemsCount(GameData.ItemType.Insta_fire));
+        Assert.NotNull(GameObject.Find("ObstacleSlot_Insta_fire"));
+    }
+
+    private static string Grid()
+    {
+        return string.Join(" ", AllCells().Select(c => c.ChipType + "/" + c.TileType + "/" + c.CellType));
     }
 
     [Fact]
