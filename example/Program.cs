@@ -166,6 +166,8 @@ public static class Program
         if (toggle != null) info.Add(toggle.isOn ? "on" : "off");
         Scrollbar scrollbar = go.GetComponent<Scrollbar>();
         if (scrollbar != null) info.Add("value=" + Math.Round(scrollbar.value, 2));
+        Camera camera = go.GetComponent<Camera>();
+        if (camera != null && !camera.enabled) info.Add("off");
         Button button = go.GetComponent<Button>();
         if (button != null && (!button.enabled || !button.interactable)) info.Add("disabled");
         SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();

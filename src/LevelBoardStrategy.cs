@@ -51,7 +51,11 @@ public class LevelBoardStrategy : IBoardStrategy
         }
         else if (type == BoardValueType.BVT_AllLevelStuffCleared)
         {
-            Singleton<GameManager>.Instance.Player.CurrentLevelNumber++;
+            // After the data's last level the player stays on it.
+            if (Singleton<GameManager>.Instance.Player.CurrentLevelNumber < Singleton<GameManager>.Instance.GameData.LevelNames.Count)
+            {
+                Singleton<GameManager>.Instance.Player.CurrentLevelNumber++;
+            }
             Singleton<GameManager>.Instance.Player.ClearSavedLevel();
             Singleton<GameManager>.Instance.Settings.Save(false);
         }

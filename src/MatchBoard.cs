@@ -387,7 +387,7 @@ public class MatchBoard : ZActionWorker
         MatchCore.GetCanMatch(this, aDellCell, ActiveRect, false);
         // A swap needs at least two cells; the first two entries are assumed to be a swappable
         // pair.
-        if (aDellCell.Count > 2)
+        if (aDellCell.Count >= 2)
         {
             SwapCell(aDellCell[0], aDellCell[1]);
         }

@@ -220,11 +220,12 @@ public class MatchStrategy
     }
 
     /// <summary>
-    /// A still board in play with no swap left that would match is reshuffled.
+    /// A still board in play (with or without level tiles left) with no swap left that would match
+    /// is reshuffled.
     /// </summary>
     public void Update(MatchBoard board, float dt)
     {
-        if (board.BoardState != GameBoardState.GBS_Play || board.PauseType != BoardPauseType.BPT_None || FallCellAction.FallCount > 0)
+        if ((board.BoardState != GameBoardState.GBS_Play && board.BoardState != GameBoardState.GBS_LevelTilesCleared) || board.PauseType != BoardPauseType.BPT_None || FallCellAction.FallCount > 0)
         {
             return;
         }

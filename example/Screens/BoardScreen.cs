@@ -1,6 +1,6 @@
-// The match-3 scene: the main camera, the canvas with the match-3 main menu (moves left, gold, the
-// obstacle items dock) and the board's start, which loads the player's level. Keys: level=N, relaxed=true, seed=N (the
-// chips' colours; 1 by default).
+// The match-3 scene: the main and super-map cameras, the canvas with the match-3 main menu (moves
+// left, gold, the obstacle items dock) and the board's start, which loads the player's level. Keys:
+// level=N, relaxed=true, seed=N (the chips' colours; 1 by default).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,7 @@ public static class BoardScreen
         Host.Register("BoardEffects/BaseTile_tutor_8_outlinr", new GameObject("BaseTile_tutor_8_outlinr"));
 
         new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+        new GameObject("SuperMapCamera", typeof(Camera)) { tag = "SuperMapCamera" };
         GameObject canvas = Scene.Root("Canvas", typeof(Canvas));
         GameObject menu = Scene.Node(UIConsts.FORM_ID.MATCH3_MAIN_MENU, canvas.transform);
         Scene.Node("MovesCounter", menu.transform, typeof(MovesCounter)).GetComponent<MovesCounter>().MovesText = Scene.Text("MovesText", menu.transform.Find("MovesCounter"));

@@ -248,6 +248,54 @@ public class MatchBoardTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void TheCheatMakesTheOnlyMatchingSwapAndAStuckBoardIsReshuffledOnceTheTilesAreCleared()
+    {
+        Open();
+        // Diagonal colours leave no swap that would match; (3,1) changed leaves one, (1,1)-(1,2).
+        foreach (Cell cell in AllCells().Where(c => c.AreaIndex >= 0 && c.ChipType > ChipType.CT_TopLeft && c.ChipType < ChipType.CT_HyperCube))
+        {
+            Set(cell.BoardPos.x, cell.BoardPos.y, (cell.BoardPos.x + cell.BoardPos.y) % 5);
+        }
+        Set(3, 1, 3);
+        Board.MatchOnCheat();
+        Assert.Equal(19, Board.MatchBoardData.MoveCount);
+
+        Wait(3f);
+        foreach (Cell cell in AllCells().Where(c => c.AreaIndex >= 0 && c.ChipType > ChipType.CT_TopLeft && c.ChipType < ChipType.CT_HyperCube))
+        {
+            Set(cell.BoardPos.x, cell.BoardPos.y, (cell.BoardPos.x + cell.BoardPos.y) % 5);
+        }
+        string stuck = Grid();
+        Board.BoardState = GameBoardState.GBS_LevelTilesCleared;
+        Wait(0.1f);
+        Assert.NotEqual(stuck, Grid());
+    }
+
+    [Fact]
+    public void TheCaveKeepsTheCameraHidesFromTheSuperMapAndTakesNoMove()
+    {
+        Open("level", "3");
+        Vector3 camera = Camera.main.transform.position;
+        Board.GoToNextArea();
+        Wait(1.2f);
+        Board.GoToNextArea();
+        Wait(1f);
+        Assert.Equal(BoardType.Cave, Board.MatchBoardData.ActiveAreaData.BoardType);
+        Assert.NotEqual(camera, Camera.main.transform.position);
+        camera = Camera.main.transform.position;
+        Assert.False(GameObject.FindGameObjectWithTag("SuperMapCamera").GetComponent<Camera>().enabled);
+        Assert.Equal(Consts.CAVE_MAP_LAYER, Board.GetCell(4, 12).gameObject.layer);
+        Assert.NotEqual(Consts.CAVE_MAP_LAYER, Board.GetCell(4, 3).gameObject.layer);
+
+        Fill();
+        Swap(4, 12, 4, 11);
+        Wait(3f);
+        Assert.Equal(camera, Camera.main.transform.position);
+        Assert.Equal(30, Board.MatchBoardData.MoveCount);
+        Assert.Equal(1, Board.MatchBoardData.MovesUsedCave);
+    }
+
+    [Fact]
     public void AClearedAreaIsNotedAndTheCameraMovesOnToTheNext()
     {
         Open("level", "3");
