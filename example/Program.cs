@@ -38,6 +38,7 @@ public static class Program
                 Console.WriteLine("error: " + (e.InnerException ?? e).Message);
             }
         }
+        Host.Quit();
     }
 
     private static void Run(string command, string[] args)

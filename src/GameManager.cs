@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the game's services: the data, the settings with the player, the scene flow and the
-/// event hub. Created on first use by Singleton.
+/// event hub. Created on first use by Singleton; the user is saved when the application quits.
 /// </summary>
 public class GameManager : Singleton<GameManager>
 {
@@ -55,8 +55,21 @@ public class GameManager : Singleton<GameManager>
         EventManager.CallOnOpenFormNeededEvent(e);
     }
 
+    /// <summary>
+    /// The tutorial counts as shown at once, so it is asked for once however often it is due
+    /// within the delay.
+    /// </summary>
     public void ShowTutorialDelayed(string id, float delay, bool force)
     {
+        if (Settings.User.Tutorials || force)
+        {
+            Player.SetTutorialShowed(id);
+        }
         LeanTween.delayedCall(delay, () => ShowTutorial(id, force));
+    }
+
+    private void OnApplicationQuit()
+    {
+        Settings.Save(false);
     }
 }

@@ -71,6 +71,13 @@ namespace UnityEngine
             for (float t = 0f; t < seconds - 1e-4f; t += dt) Frame(dt);
         }
 
+        /// <summary>The application quits: OnApplicationQuit on every live behaviour.</summary>
+        public static void Quit()
+        {
+            foreach (MonoBehaviour mb in Behaviours.ToArray())
+                if (Live(mb)) Call(mb, "OnApplicationQuit", null);
+        }
+
         /// <summary>Destroys every object and forgets assets, time and input: a new empty scene.</summary>
         public static void Reset()
         {

@@ -22,17 +22,24 @@ public class IntroOutroTests : GameTest
         Wait(0.7f);
         Assert.Equal(Localer.GetText("intro_0"), keeper.AText.text);
         Assert.NotNull(GameObject.Find("ButtonSkip"));
-        Wait(14.9f);
+        Wait(37.5f);
         Assert.Equal(Localer.GetText("intro_1"), keeper.AText.text);
 
-        Wait(25.8f);
+        Wait(5f);
         Assert.True(keeper.RainParticles[0].isPlaying);
         Assert.True(keeper.LightningParticles[0].isPlaying && keeper.LightningParticles[1].isPlaying);
         Assert.Equal(keeper.CastleBackSprite, keeper.CastleBack.sprite);
         Assert.Equal(keeper.CastleTopSprite, keeper.CastleTop.sprite);
         Assert.InRange(keeper.DayCastleObject.transform.localScale.x, 0.9f, 1f);
-        Wait(5f);
+        Wait(11f);
         Assert.Equal(Localer.GetText("intro_2"), keeper.AText.text);
+
+        // The art sequence ends before the cinematic: the logo fades out and the rain has stopped.
+        Wait(45.7f);
+        Assert.Empty(Events);
+        Assert.InRange(keeper.LogoGroup.alpha, 0.1f, 0.9f);
+        Assert.False(keeper.RainParticles[0].isPlaying);
+        Wait(2f);
         Assert.Single(Events);
         Assert.Equal("intro", Events[0].Data["parameter"]);
         Assert.Equal(EIntroOutroState.IntroShowed, Game.Player.IntroOutroState);

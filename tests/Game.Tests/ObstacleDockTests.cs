@@ -73,8 +73,9 @@ public class ObstacleDockTests : GameTest
     }
 
     [Fact]
-    public void SlotsFillColumnsOfFourAndCloseTheGapOfAnEmptiedOne()
+    public void SlotsFillColumnsOfFourAndCloseTheGapOfAnEmptiedOneAndTheTutorialIsAskedForOnce()
     {
+        Listen("OnOpenFormNeededEvent");
         DockScreen.Open(Args());
         string[] items = { "Insta_fire", "Insta_tornado", "OB_doorkey", "treasure_map", "triangle_gem" };
         foreach (string item in items) Collect(item);
@@ -84,6 +85,7 @@ public class ObstacleDockTests : GameTest
         Assert.Equal(new Vector3(0, -110, 0), Slot("treasure_map").transform.localPosition);
         Assert.Equal(new Vector3(100, 160, 0), Slot("triangle_gem").transform.localPosition);
         Wait(1.2f);
+        Assert.Single(Events, e => Equals(e.Data["id"], "14"));
 
         Use("Insta_fire", "handled_by_powerup", true);
         Use("Insta_tornado", "handled_by_powerup", true);

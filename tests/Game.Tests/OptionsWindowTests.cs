@@ -72,7 +72,7 @@ public class OptionsWindowTests : GameTest
     }
 
     [Fact]
-    public void ElsewhereModeFlipsAndClosingAfterAChangeClearsTheSavedLevel()
+    public void ElsewhereModeFlipsAndClosingAfterAChangeClearsTheSavedLevelForTheNextStartToo()
     {
         Listen("OnUpdateAnimationsShowing");
         Game.Player.SavedLevel = 1;
@@ -94,6 +94,11 @@ public class OptionsWindowTests : GameTest
         Click("ModeButton");
         Click("ButtonClose");
         Assert.Equal(-1, Game.Player.SavedLevel);
+
+        // What changed is kept at the application's quit for the next start.
+        Host.Quit();
+        Host.Reset();
+        Assert.True(Game.Player.RelaxedMode);
     }
 
     [Fact]
