@@ -53,9 +53,15 @@ public class MatchBoardTests : GameTest, IDisposable
     /// and swaps that make one ((4,y) with (4,y-1) runs row y's cells 2-4).</summary>
     private static void Fill()
     {
+        Colour((x, y) => (x / 2 + y) % 5);
+    }
+
+    /// <summary>Gives each plain chip the colour of its column and row.</summary>
+    private static void Colour(Func<int, int, int> colour)
+    {
         foreach (Cell cell in AllCells().Where(c => c.AreaIndex >= 0 && c.ChipType > ChipType.CT_TopLeft && c.ChipType < ChipType.CT_HyperCube))
         {
-            Set(cell.BoardPos.x, cell.BoardPos.y, (cell.BoardPos.x / 2 + cell.BoardPos.y) % 5);
+            Set(cell.BoardPos.x, cell.BoardPos.y, colour(cell.BoardPos.x, cell.BoardPos.y));
         }
     }
 
@@ -252,19 +258,13 @@ public class MatchBoardTests : GameTest, IDisposable
     {
         Open();
         // Diagonal colours leave no swap that would match; (3,1) changed leaves one, (1,1)-(1,2).
-        foreach (Cell cell in AllCells().Where(c => c.AreaIndex >= 0 && c.ChipType > ChipType.CT_TopLeft && c.ChipType < ChipType.CT_HyperCube))
-        {
-            Set(cell.BoardPos.x, cell.BoardPos.y, (cell.BoardPos.x + cell.BoardPos.y) % 5);
-        }
+        Colour((x, y) => (x + y) % 5);
         Set(3, 1, 3);
         Board.MatchOnCheat();
         Assert.Equal(19, Board.MatchBoardData.MoveCount);
 
         Wait(3f);
-        foreach (Cell cell in AllCells().Where(c => c.AreaIndex >= 0 && c.ChipType > ChipType.CT_TopLeft && c.ChipType < ChipType.CT_HyperCube))
-        {
-            Set(cell.BoardPos.x, cell.BoardPos.y, (cell.BoardPos.x + cell.BoardPos.y) % 5);
-        }
+        Colour((x, y) => (x + y) % 5);
         string stuck = Grid();
         Board.BoardState = GameBoardState.GBS_LevelTilesCleared;
         Wait(0.1f);
