@@ -205,7 +205,7 @@ public class FinleyWindowUIController : BaseUIController
 
 	protected void CreateBubble(string bubbleSize)
 	{
-		if (m_Bubble != null)
+		if (m_Bubble == null)
 		{
 			return;
 		}

@@ -79,8 +79,8 @@ public class IntroOutroKeeper : MonoBehaviour
 			time = ASource.clip.length;
 		}
 
-		// Reaching the last entry sets -1, so after this wait the fade-out ends the cinematic. The
-		// last entry's text is not shown when a subtitle is still visible.
+		// Reaching the last entry sets -1, so after this wait the cinematic ends. The last entry's
+		// text is not shown.
 		if (Singleton<GameManager>.Instance.GameData.XMLIntroOutroData[_prefix].Count - 1 == _subtitlesId)
 		{
 			_subtitlesId = -1;
@@ -104,9 +104,13 @@ public class IntroOutroKeeper : MonoBehaviour
 					}
 				});
 			}
-			else 
+			else if (_subtitlesId >= 0)
 			{
 				ShowSubtitleText();
+			}
+			else
+			{
+				transform.parent.SendMessage("OnIntroOutroCompleted");
 			}
 
 		});

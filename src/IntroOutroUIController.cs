@@ -39,7 +39,9 @@ public class IntroOutroUIController : BaseUIController
 		base.ReInit ();
         GameObject panel = transform.Find("IntroOutroScreen").gameObject;
 		_keeper = panel.GetComponent<IntroOutroKeeper>();
-        _group = gameObject.AddComponent<CanvasGroup>();
+        if (_group == null) _group = gameObject.AddComponent<CanvasGroup>();
+        // Hide faded the group out, so a second open shows it again.
+        _group.alpha = 1f;
 	}
 
 	public override void Show ()

@@ -63,8 +63,8 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
 
             foreach (var item in Singleton<GameManager>.Instance.Player.ObstacleItems)
             {
-                // Item types with a zero count are not saved, so they get no slot on load.
-                if (item.Value > 0)
+                // One entry is saved per copy; item types with a zero count get no slot on load.
+                for (int i = 0; i < item.Value; i++)
                 {
                     // Keys are saved as strings and read back through GetInventoryItemFromString.
                     Singleton<GameManager>.Instance.Player.SavedLevelData.CollectedOBItems.Add(item.Key + "");
@@ -87,10 +87,10 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
                 obstacleCollectedEeventData.Data["itemName"] = itemSTR;
                 obstacleCollectedEeventData.Data["x"] = 0f;
                 obstacleCollectedEeventData.Data["y"] = 0f;
-                OnObstacleItemCollectedEvent(obstacleCollectedEeventData);
-                // The player's count is restored after the slot exists. Each saved entry adds one
-                // item.
+                // Each saved entry adds one item to the player's count first, as the board does
+                // before a collected event, so the slot shows the count.
                 Singleton<GameManager>.Instance.Player.AddObstacleItem(GameData.GetInventoryItemFromString(itemSTR), true);
+                OnObstacleItemCollectedEvent(obstacleCollectedEeventData);
 
             }
 

@@ -113,6 +113,8 @@ public class OptionsWindowUIController : BaseUIController {
         // the cast.
         _currentScene = (string)e.Data["scene"];
         TryRescale();
+        _relaxOnStart = GameManager.Instance.Player.RelaxedMode;
+        CheckboxRelaxedMode.isOn = _relaxOnStart;
 
         Refill();
 

@@ -361,6 +361,7 @@ public class RestorePanel : MonoBehaviour {
 		event1.Data ["replay"] = true;
 		Singleton<GameManager>.Instance.EventManager.CallOnBuyUpgradeVariantEvent (event1);
 
+		_inIopening++;
 		Invoke("UnsetPauseAndCatcher", 6f);
 	}
 

@@ -45,6 +45,16 @@ public static class IntroScreen
         controller.OpenForm(e);
     }
 
+    /// <summary>The window opened again after it was hidden, as its form manager does.</summary>
+    public static void Replay(string[] args)
+    {
+        IntroOutroUIController controller = GameObject.Find("UICanvas").transform.Find("IntroOutroWindow").GetComponent<IntroOutroUIController>();
+        controller.Show();
+        EventData e = new EventData("OnOpenFormNeededEvent");
+        e.Data["parameter"] = args.Length > 0 ? args[0] : "intro";
+        controller.OpenForm(e);
+    }
+
     /// <summary>The castle's zoom.</summary>
     public static void Show(string[] args)
     {

@@ -8,6 +8,8 @@ public static class OptionsScreen
 {
     private static readonly string[] PopupTexts = { "RelaxedModePopup", "AnimationsPopup", "TutorialsPopup", "SkipMinigamesPopup" };
 
+    private static OptionsWindowUIController _controller;
+
     public static void Open(Dictionary<string, string> args)
     {
         string scene = args.ContainsKey("scene") ? args["scene"] : "castle";
@@ -35,10 +37,21 @@ public static class OptionsScreen
             Scene.Text("Label", Scene.Node("Checkbox_" + name, window, typeof(Toggle)).transform, name);
         Scene.Activate(root);
 
-        OptionsWindowUIController controller = root.GetComponent<OptionsWindowUIController>();
-        controller.Show();
+        _controller = root.GetComponent<OptionsWindowUIController>();
+        _controller.Show();
         EventData e = new EventData("OnOpenFormNeededEvent");
         e.Data["scene"] = scene;
-        controller.OpenForm(e);
+        _controller.OpenForm(e);
+    }
+
+    /// <summary>The window opened again from the same scene; saved=N first gives the player a newer
+    /// saved level.</summary>
+    public static void Reopen(string[] args)
+    {
+        if (args.Length > 0) Singleton<GameManager>.Instance.Player.SavedLevel = int.Parse(args[0].Substring("saved=".Length));
+        _controller.Show();
+        EventData e = new EventData("OnOpenFormNeededEvent");
+        e.Data["scene"] = Singleton<GameManager>.Instance.GameFlow.GetCurrentScene();
+        _controller.OpenForm(e);
     }
 }

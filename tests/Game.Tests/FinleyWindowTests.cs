@@ -31,6 +31,7 @@ public class FinleyWindowTests : GameTest
         FinleyScreen.Open(Args());
         Wait(1f);
         Assert.Equal("Welcome home, Ann! The castle has seen better days.", Bubble());
+        Assert.False(GameObject.Find("FinleyBigBubble").GetComponent<Button>().enabled);
         Program.Tap(Vector2.zero);
         Wait(0.7f);
         Assert.Equal(Restore, Bubble());

@@ -72,6 +72,21 @@ public class IntroOutroTests : GameTest
         Assert.Single(Events);
         Assert.Equal(Localer.GetText("outro_0"), keeper.AText.text);
         Assert.False(keeper.RainParticles[0].isPlaying);
+
+        // Opened again, the window is seen again.
+        IntroScreen.Replay(new[] { "outro" });
+        Assert.Equal(1f, GameObject.Find("IntroOutroWindow").GetComponent<CanvasGroup>().alpha);
+    }
+
+    [Fact]
+    public void ACinematicWithOneWaitEndsAfterItWithNoSubtitle()
+    {
+        Game.GameData.XMLIntroOutroData["short"] = new List<float> { 1f };
+        Listen("OnIntroOutroShowedEvent");
+        IntroScreen.Open(Args("parameter", "short"));
+        Wait(1.2f);
+        Assert.Single(Events);
+        Assert.Equal("", GameObject.Find("Subtitle").GetComponent<Text>().text);
     }
 
     [Fact]

@@ -141,6 +141,7 @@ public class ObstacleDockTests : GameTest
     {
         DockScreen.Open(Args());
         Collect("Insta_fire");
+        Collect("Insta_fire");
         Collect("OB_doorkey");
         Collect("Insta_tornado");
         Use("Insta_tornado", "handled_by_powerup", true);
@@ -149,10 +150,11 @@ public class ObstacleDockTests : GameTest
         save.Data["Save"] = true;
         Game.EventManager.CallOnObstacleItemSaveLoadEvent(save);
         Game.EventManager.CallOnObstacleItemSaveLoadEvent(save);
-        Assert.Equal(new[] { "Insta_fire", "OB_doorkey" }, Game.Player.SavedLevelData.CollectedOBItems);
+        Assert.Equal(new[] { "Insta_fire", "Insta_fire", "OB_doorkey" }, Game.Player.SavedLevelData.CollectedOBItems);
         Assert.Equal(new[] { GameData.ItemType.oval_gem }, Game.Player.SavedLevelData.CollectedGemBlockerItems);
 
         // The level is left and later restored: a new dock, the player's items gone.
+        Wait(1f);
         Object.Destroy(Dock.gameObject);
         Wait(0.1f);
         Game.Player.ObstacleItems.Clear();
@@ -167,7 +169,9 @@ public class ObstacleDockTests : GameTest
         Image icon = Slot("Insta_fire").transform.Find("Image").GetComponent<Image>();
         Assert.Equal(1f, icon.color.a);
         Assert.Equal(0.6f, icon.transform.localScale.x, 3);
-        Assert.Equal("1", Count("Insta_fire"));
+        Assert.Equal(2, Game.Player.GetObstcleItemsCount(GameData.ItemType.Insta_fire));
+        Wait(1f);
+        Assert.Equal("2", Count("Insta_fire"));
         Assert.Equal(1, Game.Player.GetObstcleItemsCount(GameData.ItemType.OB_doorkey));
         Assert.Equal(new[] { GameData.ItemType.oval_gem }, Game.Player.GemBlockerItems);
     }

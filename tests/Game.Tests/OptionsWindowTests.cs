@@ -95,6 +95,13 @@ public class OptionsWindowTests : GameTest
         Click("ButtonClose");
         Assert.Equal(-1, Game.Player.SavedLevel);
 
+        // Opened again with a newer saved level and closed unchanged, the window keeps it.
+        Wait(0.4f);
+        Game.Player.SavedLevel = 2;
+        OptionsScreen.Reopen(new string[0]);
+        Click("ButtonClose");
+        Assert.Equal(2, Game.Player.SavedLevel);
+
         // What changed is kept at the application's quit for the next start.
         Host.Quit();
         Host.Reset();
