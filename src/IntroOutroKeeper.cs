@@ -93,28 +93,29 @@ public class IntroOutroKeeper : MonoBehaviour
 				LeanTween.value(AText.gameObject, ATextGroup.alpha, 0f, HIDE_SUBTITLE_TIME).setOnUpdate((float val) => {
 					ATextGroup.alpha = val;
 				}).setOnComplete(() => {
-					if (_subtitlesId >= 0)
-					{
-						ShowSubtitleText();
-					}
-					else
-					{
-						// The parent must handle OnIntroOutroCompleted.
-						transform.parent.SendMessage("OnIntroOutroCompleted");
-					}
+					ShowSubtitleTextOrComplete();
 				});
 			}
-			else if (_subtitlesId >= 0)
+			else 
 			{
-				ShowSubtitleText();
-			}
-			else
-			{
-				transform.parent.SendMessage("OnIntroOutroCompleted");
+				ShowSubtitleTextOrComplete();
 			}
 
 		});
 		
+	}
+
+	private void ShowSubtitleTextOrComplete()
+	{
+		if (_subtitlesId >= 0)
+		{
+			ShowSubtitleText();
+		}
+		else
+		{
+			// The parent must handle OnIntroOutroCompleted.
+			transform.parent.SendMessage("OnIntroOutroCompleted");
+		}
 	}
 
 	private void HideSubtitleText()

@@ -71,10 +71,6 @@ public class OptionsWindowUIController : BaseUIController {
         CheckboxTutorials.onValueChanged.AddListener(OnTutorialsValueChanged);
 
         CheckboxRelaxedMode = HelperFunctions.GetChildGameObject(options_window, "Checkbox_RelaxedMode").GetComponent<Toggle>();
-        // The relaxed mode value at open time is kept so closing the window can tell whether it
-        // changed. This toggle gets no listener, so it only shows the value.
-        _relaxOnStart = GameManager.Instance.Player.RelaxedMode;
-        CheckboxRelaxedMode.isOn = _relaxOnStart;
 
         CheckboxAnimations = HelperFunctions.GetChildGameObject(options_window, "Checkbox_Animations").GetComponent<Toggle>();
         CheckboxAnimations.onValueChanged.AddListener(OnAnimationsValueChanged);
@@ -113,8 +109,6 @@ public class OptionsWindowUIController : BaseUIController {
         // the cast.
         _currentScene = (string)e.Data["scene"];
         TryRescale();
-        _relaxOnStart = GameManager.Instance.Player.RelaxedMode;
-        CheckboxRelaxedMode.isOn = _relaxOnStart;
 
         Refill();
 
@@ -136,6 +130,10 @@ public class OptionsWindowUIController : BaseUIController {
         CheckboxTutorials.isOn = GameManager.Instance.Settings.User.Tutorials;
         CheckboxAnimations.isOn = GameManager.Instance.Settings.User.ShowAnimations;
         CheckboxSkipMinigames.isOn = GameManager.Instance.Settings.User.SkipMinigames;
+        // The relaxed mode value at open time is kept so closing the window can tell whether it
+        // changed. This toggle gets no listener, so it only shows the value.
+        _relaxOnStart = GameManager.Instance.Player.RelaxedMode;
+        CheckboxRelaxedMode.isOn = _relaxOnStart;
         ScrollbarMusic.AScrollbar.value = GameManager.Instance.Settings.User.MusicVolume;
         ScrollbarSound.AScrollbar.value = GameManager.Instance.Settings.User.SoundVolume;
         ScrollbarVoice.AScrollbar.value = GameManager.Instance.Settings.User.VoiceVolume;

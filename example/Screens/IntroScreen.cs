@@ -38,14 +38,11 @@ public static class IntroScreen
         Scene.Activate(board);
         Scene.Activate(canvas);
 
-        IntroOutroUIController controller = window.GetComponent<IntroOutroUIController>();
-        controller.Show();
-        EventData e = new EventData("OnOpenFormNeededEvent");
-        e.Data["parameter"] = args.ContainsKey("parameter") ? args["parameter"] : "intro";
-        controller.OpenForm(e);
+        Replay(args.ContainsKey("parameter") ? new[] { args["parameter"] } : new string[0]);
     }
 
-    /// <summary>The window opened again after it was hidden, as its form manager does.</summary>
+    /// <summary>Shows the window and opens the cinematic in it, as its form manager does; again
+    /// after it was hidden as well.</summary>
     public static void Replay(string[] args)
     {
         IntroOutroUIController controller = GameObject.Find("UICanvas").transform.Find("IntroOutroWindow").GetComponent<IntroOutroUIController>();

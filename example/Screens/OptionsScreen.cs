@@ -38,14 +38,11 @@ public static class OptionsScreen
         Scene.Activate(root);
 
         _controller = root.GetComponent<OptionsWindowUIController>();
-        _controller.Show();
-        EventData e = new EventData("OnOpenFormNeededEvent");
-        e.Data["scene"] = scene;
-        _controller.OpenForm(e);
+        Reopen(new string[0]);
     }
 
-    /// <summary>The window opened again from the same scene; saved=N first gives the player a newer
-    /// saved level.</summary>
+    /// <summary>Shows the window and opens it from the current scene; saved=N first gives the player
+    /// a newer saved level.</summary>
     public static void Reopen(string[] args)
     {
         if (args.Length > 0) Singleton<GameManager>.Instance.Player.SavedLevel = int.Parse(args[0].Substring("saved=".Length));
