@@ -8,7 +8,7 @@ public class MatchBoard : ZActionWorker
     public Vector3 MousePos = new Vector3(-6666f, -6666f, 0f);
     private Camera _camera;
     private Cell _selCell;
-    private BoardPos _lastSelCel;
+    private BoardPos _lastSelCell;
     private ZAction _selectAction;
     private int _cascadeCounter;
     private HashSet<int> _refreshBoardSchedule;
@@ -131,7 +131,7 @@ public class MatchBoard : ZActionWorker
         _camera = camera;
         _canvas = canvas;
         MapData = mapData;
-        BoardSize = new Vector2((float)MapData.Width, (float)MapData.Height);
+        BoardSize = new Vector2(MapData.Width, MapData.Height);
         // CurrentLevelNumber is 1-based, and Scores and Moves are indexed from 0.
         MatchBoardData.InitData(Singleton<GameManager>.Instance.GameData.Scores[Singleton<GameManager>.Instance.Player.CurrentLevelNumber - 1]);
         Singleton<GameManager>.Instance.Player.ObstacleItems.Clear();
@@ -140,19 +140,15 @@ public class MatchBoard : ZActionWorker
         Singleton<GameManager>.Instance.ServerStatistic.SetSessionData("levelname", mapData.MapObject.name);
         Singleton<GameManager>.Instance.ServerStatistic.SetSessionData("levelnumber", Singleton<GameManager>.Instance.Player.CurrentLevelNumber.ToString());
         Singleton<GameManager>.Instance.ServerStatistic.SetSessionData("iswin", "0");
-        int num = Singleton<GameManager>.Instance.GameData.Moves[Singleton<GameManager>.Instance.Player.CurrentLevelNumber - 1];
-        int num2 = 0;
-        // num2 is always 0 here, so the move count is exactly the level's configured number of
-        // moves.
-        MatchBoardData.MoveCount = num + num2;
+        MatchBoardData.MoveCount = Singleton<GameManager>.Instance.GameData.Moves[Singleton<GameManager>.Instance.Player.CurrentLevelNumber - 1];
         MatchBoardData.MovesUsedCave = 0;
         MatchBoardData.MovesUsedBattle = 0;
         // The cave counts as completed unless some cell is a secret cave entrance, in which case
         // it starts as NotVisited.
         MatchBoardData.BadgeStatistic.CaveState = ECaveState.Completed;
-        for (int i = 0; (float)i < BoardSize.y; i++)
+        for (int i = 0; i < BoardSize.y; i++)
         {
-            for (int j = 0; (float)j < BoardSize.x; j++)
+            for (int j = 0; j < BoardSize.x; j++)
             {
                 Cell cell = MapData.GetCell(j, i);
                 // Cells with a negative AreaIndex belong to no area; they are skipped for bounds
@@ -198,105 +194,104 @@ public class MatchBoard : ZActionWorker
                 MatchCore.InitChipAsFalling(this, cell);
             }
         }
-        for (int k = 0; (float)k < BoardSize.y; k++)
+        for (int y = 0; y < BoardSize.y; y++)
         {
-            int num3 = 0;
-            ChipType chipType = ChipType.None;
-            for (int l = 0; (float)l < BoardSize.x; l++)
+            int runLength = 0;
+            ChipType runType = ChipType.None;
+            for (int x = 0; x < BoardSize.x; x++)
             {
-                Cell cell2 = MapData.GetCell(l, k);
-                ChipType chipType2 = cell2.ChipType;
+                Cell cell = MapData.GetCell(x, y);
+                ChipType chipType = cell.ChipType;
                 // Only plain chip types in the range from CT_TopLeft to CT_HyperCube count toward
                 // a run; any other type resets the run to zero.
-                if (chipType2 >= ChipType.CT_TopLeft && chipType2 <= ChipType.CT_HyperCube)
+                if (chipType >= ChipType.CT_TopLeft && chipType <= ChipType.CT_HyperCube)
                 {
-                    if (chipType2 == chipType)
+                    if (chipType == runType)
                     {
-                        num3++;
+                        runLength++;
                         // A third equal chip in a row would start the level with a ready match, so
                         // that chip is replaced by a type that differs from its four neighbours.
-                        if (num3 == 3)
+                        if (runLength == 3)
                         {
-                            List<ChipType> nearestChipsTypes = GetNearestChipsTypes(cell2);
-                            cell2.ChipType = MatchCore.GetRandomChipIdExcept(this, cell2.AreaIndex, nearestChipsTypes);
-                            cell2.UpdateChipObject();
-                            ChipType chipType3 = ChipType.None;
+                            List<ChipType> nearestChipsTypes = GetNearestChipsTypes(cell);
+                            cell.ChipType = MatchCore.GetRandomChipIdExcept(this, cell.AreaIndex, nearestChipsTypes);
+                            cell.UpdateChipObject();
                             // After a replacement the run restarts at 1 with no remembered type,
                             // so the next cell can never extend the run that was just broken.
-                            num3 = 1;
-                            chipType = chipType3;
+                            runLength = 1;
+                            runType = ChipType.None;
                         }
                     }
                     else
                     {
-                        num3 = 1;
-                        chipType = chipType2;
+                        runLength = 1;
+                        runType = chipType;
                     }
                 }
                 else
                 {
-                    num3 = 0;
-                    chipType = ChipType.None;
+                    runLength = 0;
+                    runType = ChipType.None;
                 }
             }
         }
         // This is the same pass as the row scan, run down each column. The row pass can create a
         // new vertical run, and this pass catches it. A column replacement can in turn recreate a
         // horizontal run, because neither pass is repeated.
-        for (int m = 0; (float)m < BoardSize.x; m++)
+        for (int x = 0; x < BoardSize.x; x++)
         {
-            int num4 = 0;
-            ChipType chipType4 = ChipType.None;
-            for (int n = 0; (float)n < BoardSize.y; n++)
+            int runLength = 0;
+            ChipType runType = ChipType.None;
+            for (int y = 0; y < BoardSize.y; y++)
             {
-                Cell cell3 = MapData.GetCell(m, n);
-                ChipType chipType5 = cell3.ChipType;
-                if (chipType5 >= ChipType.CT_TopLeft && chipType5 <= ChipType.CT_HyperCube)
+                Cell cell = MapData.GetCell(x, y);
+                ChipType chipType = cell.ChipType;
+                if (chipType >= ChipType.CT_TopLeft && chipType <= ChipType.CT_HyperCube)
                 {
-                    if (chipType5 == chipType4)
+                    if (chipType == runType)
                     {
-                        num4++;
-                        if (num4 == 3)
+                        runLength++;
+                        if (runLength == 3)
                         {
-                            List<ChipType> nearestChipsTypes2 = GetNearestChipsTypes(cell3);
-                            cell3.ChipType = MatchCore.GetRandomChipIdExcept(this, cell3.AreaIndex, nearestChipsTypes2);
-                            cell3.UpdateChipObject();
-                            ChipType chipType6 = ChipType.None;
-                            num4 = 1;
-                            chipType4 = chipType6;
+                            List<ChipType> nearestChipsTypes = GetNearestChipsTypes(cell);
+                            cell.ChipType = MatchCore.GetRandomChipIdExcept(this, cell.AreaIndex, nearestChipsTypes);
+                            cell.UpdateChipObject();
+                            runLength = 1;
+                            runType = ChipType.None;
                         }
                     }
                     else
                     {
-                        num4 = 1;
-                        chipType4 = chipType5;
+                        runLength = 1;
+                        runType = chipType;
                     }
                 }
                 else
                 {
-                    num4 = 0;
-                    chipType4 = ChipType.None;
+                    runLength = 0;
+                    runType = ChipType.None;
                 }
             }
         }
-        foreach (IBoardStrategy current in _strategiesList)
+        foreach (IBoardStrategy strategy in _strategiesList)
         {
-            current.OnInit(this);
+            strategy.OnInit(this);
         }
         // The camera is placed only for a level that has no saved progress. It first jumps to a
         // fixed cell and then moves to area 0 without animation.
         if (!Singleton<GameManager>.Instance.Player.IsCurrentLevelSaved())
         {
-            MoveCameraToPos(new BoardPos(6, 0), false, default(Vector3), 1f);
-            MoveCameraToArea(0, true, 1f, 0f, 0f);
+            MoveCameraToPos(new BoardPos(6, 0), false, default(Vector3), BOARD_MOVE_TIME);
+            MoveCameraToArea(0, true, BOARD_MOVE_TIME, 0f, 0f);
         }
-        foreach (KeyValuePair<int, FieldAreaData> current2 in MatchBoardData.AreaData)
+        foreach (KeyValuePair<int, FieldAreaData> area in MatchBoardData.AreaData)
         {
-            if (current2.Value.BoardType == BoardType.Cave)
+            if (area.Value.BoardType == BoardType.Cave)
             {
-                HideAreaFromSuperMap(current2.Value);
+                HideAreaFromSuperMap(area.Value);
             }
         }
+
 
         // If no intro is pending, or only an outro is, the code waits for the intro/outro event.
         // Otherwise it continues straight away.
@@ -352,10 +347,10 @@ public class MatchBoard : ZActionWorker
     /// </summary>
     public void TryInitMovesCounter(EventData eData)
     {
-        GameObject gameObject = Singleton<GameManager>.Instance.GameFlow.GetFormFromID(UIConsts.FORM_ID.MATCH3_MAIN_MENU);
-        if (gameObject)
+        GameObject mainMenu = Singleton<GameManager>.Instance.GameFlow.GetFormFromID(UIConsts.FORM_ID.MATCH3_MAIN_MENU);
+        if (mainMenu)
         {
-            gameObject.transform.Find("MovesCounter").GetComponent<MovesCounter>().DelayedStart();
+            mainMenu.transform.Find("MovesCounter").GetComponent<MovesCounter>().DelayedStart();
         }
         else
         {
@@ -366,10 +361,10 @@ public class MatchBoard : ZActionWorker
     }
     public void TryInitResourcesCounter(EventData eData)
     {
-        var gameObject = Singleton<GameManager>.Instance.GameFlow.GetFormFromID(UIConsts.FORM_ID.MATCH3_MAIN_MENU);
-        if (gameObject)
+        var mainMenu = Singleton<GameManager>.Instance.GameFlow.GetFormFromID(UIConsts.FORM_ID.MATCH3_MAIN_MENU);
+        if (mainMenu)
         {
-            gameObject.transform.Find("ResourcesDock").GetComponent<ResourcesDock>().DelayedStart();
+            mainMenu.transform.Find("ResourcesDock").GetComponent<ResourcesDock>().DelayedStart();
         }
         else
         {
@@ -399,9 +394,9 @@ public class MatchBoard : ZActionWorker
         BoardState = GameBoardState.GBS_Unloading;
         ResetActions();
         SetBoardValue(BoardValueType.BVT_UnloadLevel);
-        foreach (IBoardStrategy current in _strategiesList)
+        foreach (IBoardStrategy strategy in _strategiesList)
         {
-            current.OnUnInit();
+            strategy.OnUnInit();
         }
         _camera = null;
         _selectAction = null;
@@ -429,35 +424,34 @@ public class MatchBoard : ZActionWorker
         }
         BadgeStatistic badgeStatistic = MatchBoardData.ActiveAreaData.BadgeStatistic;
         badgeStatistic.CheckBadge(this, false);
-        int num = 0;
-        bool flag = true;
-        bool flag2 = true;
-        foreach (KeyValuePair<int, FieldAreaData> current in MatchBoardData.AreaData)
+        int levelTilesLeft = 0;
+        bool allBadges = true;
+        bool levelCleared = true;
+        foreach (KeyValuePair<int, FieldAreaData> area in MatchBoardData.AreaData)
         {
-            if (!current.Value.BadgeStatistic.Badge)
+            if (!area.Value.BadgeStatistic.Badge)
             {
-                flag = false;
+                allBadges = false;
             }
-            if (current.Value.BattleData.IsBattle && !current.Value.BattleData.Finished)
+            if (area.Value.BattleData.IsBattle && !area.Value.BattleData.Finished)
             {
-                flag2 = false;
+                levelCleared = false;
             }
             // Any non-cave area that is not fully cleared blocks a level-wide finish, just as an
             // unfinished battle does.
-            if (!current.Value.CaveData.IsCave && !current.Value.BadgeStatistic.AllCleared && !current.Value.BadgeStatistic.AllCleared)
+            if (!area.Value.CaveData.IsCave && !area.Value.BadgeStatistic.AllCleared)
             {
-                flag2 = false;
+                levelCleared = false;
             }
-            // num is the number of level tiles still uncleared across all areas. It drives the
-            // last-tiles hint below.
-            num += current.Value.BadgeStatistic.TotalLevelTiles - current.Value.BadgeStatistic.ClearedLevelTiles;
+            // The level tiles still uncleared across all areas drive the last-tiles hint below.
+            levelTilesLeft += area.Value.BadgeStatistic.TotalLevelTiles - area.Value.BadgeStatistic.ClearedLevelTiles;
         }
         bool isBattle = MatchBoardData.ActiveAreaData.BattleData.IsBattle;
-        bool flag3 = isBattle && MatchBoardData.ActiveAreaData.BattleData.Finished;
+        bool battleWon = isBattle && MatchBoardData.ActiveAreaData.BattleData.Finished;
         // The board-cleared notice shows only while the level as a whole is not finished. For a
         // battle area that means the battle is won; otherwise it means the active area is all
         // cleared.
-        if ((isBattle && flag3 && !flag2) || (!isBattle && badgeStatistic.AllCleared && !flag2))
+        if ((isBattle && battleWon && !levelCleared) || (!isBattle && badgeStatistic.AllCleared && !levelCleared))
         {
             EventData ed = new EventData("OnShowLevelTilesClearedNotify");
             ed.Data["Type"] = ClearedTilesNotification.NotifyType.BoardCleared;
@@ -486,7 +480,7 @@ public class MatchBoard : ZActionWorker
                 MatchBoardData.ActiveAreaData.PlayedBoardClearedSound = true;
             }
         }
-        else if (flag2)
+        else if (levelCleared)
         {
             // The level cannot finish while the secret cave is unvisited, so the all-cleared flags
             // are reset and play continues.
@@ -494,17 +488,17 @@ public class MatchBoard : ZActionWorker
             {
                 MatchBoardData.BadgeStatistic.AllCleared = false;
                 MatchBoardData.BadgeStatistic.TriggeredLevelTilesCleared = false;
-                flag2 = false;
+                levelCleared = false;
             }
             else
             {
                 MatchBoardData.BadgeStatistic.TriggeredLevelTilesCleared = false;
                 MatchBoardData.BadgeStatistic.AllCleared = false;
                 FinishLevel(BoardValueType.BVT_AllLevelStuffCleared);
-                flag2 = false;
+                levelCleared = false;
             }
         }
-        else if (!isBattle && !badgeStatistic.ContainsLevelTile() && checkLevelTileOnly && !flag)
+        else if (!isBattle && !badgeStatistic.ContainsLevelTile() && checkLevelTileOnly && !allBadges)
         {
             EventData ed2 = new EventData("OnShowLevelTilesClearedNotify");
             ed2.Data["Type"] = ClearedTilesNotification.NotifyType.LevelTilesCleared;
@@ -517,12 +511,13 @@ public class MatchBoard : ZActionWorker
             }
         }
         // When 3 or fewer level tiles remain, each of them gets a particle hint once per level.
-        if (checkLevelTileOnly && num <= 3 && !MatchBoardData.AddedLastLevelTilesHint)
+        if (checkLevelTileOnly && levelTilesLeft <= 3 && !MatchBoardData.AddedLastLevelTilesHint)
+
         {
             MatchBoardData.AddedLastLevelTilesHint = true;
-            for (int i = 0; (float)i < BoardSize.x; i++)
+            for (int i = 0; i < BoardSize.x; i++)
             {
-                for (int j = 0; (float)j < BoardSize.y; j++)
+                for (int j = 0; j < BoardSize.y; j++)
                 {
                     Cell cell = GetCell(i, j);
                     if (cell.TileType == TileType.TT_LevelTile)
@@ -543,9 +538,9 @@ public class MatchBoard : ZActionWorker
         FieldAreaData fieldAreaData = MatchBoardData.AreaData[areaIndex];
         if (fieldAreaData.BoardType == BoardType.Cave)
         {
-            return new Vector4(fieldAreaData.Center.x - MatchConsts.HALF_AREA_SIZE.x * (float)ActiveRectExtender, fieldAreaData.Center.y - MatchConsts.HALF_AREA_SIZE.y * (float)ActiveRectExtender + (float)BoardCameraScaler.CAVE_RECT_MODIFIER.CaveRectDyMin, fieldAreaData.Center.x + MatchConsts.HALF_AREA_SIZE.x * (float)ActiveRectExtender, fieldAreaData.Center.y + MatchConsts.HALF_AREA_SIZE.y * (float)ActiveRectExtender + (float)BoardCameraScaler.CAVE_RECT_MODIFIER.CaveRectDyMax);
+            return new Vector4(fieldAreaData.Center.x - MatchConsts.HALF_AREA_SIZE.x * ActiveRectExtender, fieldAreaData.Center.y - MatchConsts.HALF_AREA_SIZE.y * ActiveRectExtender + BoardCameraScaler.CAVE_RECT_MODIFIER.CaveRectDyMin, fieldAreaData.Center.x + MatchConsts.HALF_AREA_SIZE.x * ActiveRectExtender, fieldAreaData.Center.y + MatchConsts.HALF_AREA_SIZE.y * ActiveRectExtender + BoardCameraScaler.CAVE_RECT_MODIFIER.CaveRectDyMax);
         }
-        return new Vector4(fieldAreaData.Center.x - MatchConsts.HALF_AREA_SIZE.x * (float)ActiveRectExtender, fieldAreaData.Center.y - MatchConsts.HALF_AREA_SIZE.y * (float)ActiveRectExtender, fieldAreaData.Center.x + MatchConsts.HALF_AREA_SIZE.x * (float)ActiveRectExtender, fieldAreaData.Center.y + MatchConsts.HALF_AREA_SIZE.y * (float)ActiveRectExtender);
+        return new Vector4(fieldAreaData.Center.x - MatchConsts.HALF_AREA_SIZE.x * ActiveRectExtender, fieldAreaData.Center.y - MatchConsts.HALF_AREA_SIZE.y * ActiveRectExtender, fieldAreaData.Center.x + MatchConsts.HALF_AREA_SIZE.x * ActiveRectExtender, fieldAreaData.Center.y + MatchConsts.HALF_AREA_SIZE.y * ActiveRectExtender);
     }
     public void RecalcActiveArea()
     {
@@ -553,7 +548,7 @@ public class MatchBoard : ZActionWorker
     }
     public void MoveCameraToArea(int area, bool animated = true, float moveTime = BOARD_MOVE_TIME, float offsetX = 0f, float offsetY = 0f)
     {
-        Vector3 zero = Vector3.zero;
+        Vector3 offset = Vector3.zero;
         FieldAreaData fieldAreaData = MatchBoardData.AreaData[area];
         // PrevArea and ActiveArea are updated before the rect is recalculated, because
         // RecalcActiveArea reads ActiveArea.
@@ -579,13 +574,13 @@ public class MatchBoard : ZActionWorker
 
         // HALF_CELL_SIZE is in pixels and world units are pixels/100, so this lowers the camera by
         // half a cell.
-        zero.y -= MatchConsts.HALF_CELL_SIZE.y / 100f;
-        zero.x += offsetX;
-        zero.y += offsetY;
-        SetBoardValue(BoardValueType.BVT_CameraMovesToBoard, (!animated) ? 0 : 1, moveTime, BoardPos.Zero);
+        offset.y -= MatchConsts.HALF_CELL_SIZE.y / 100f;
+        offset.x += offsetX;
+        offset.y += offsetY;
+        SetBoardValue(BoardValueType.BVT_CameraMovesToBoard, animated ? 1 : 0, moveTime, BoardPos.Zero);
         if (fieldAreaData.BoardType != BoardType.Cave)
         {
-            MoveCameraToPos(fieldAreaData.Center, animated, zero, moveTime);
+            MoveCameraToPos(fieldAreaData.Center, animated, offset, moveTime);
         }
         else
         {
@@ -623,21 +618,21 @@ public class MatchBoard : ZActionWorker
         return false;
     }
 
-    public void MoveCameraToPos(BoardPos pos, bool animated = true, Vector3 offset = default(Vector3), float moveTime = 1f)
+    public void MoveCameraToPos(BoardPos pos, bool animated = true, Vector3 offset = default(Vector3), float moveTime = BOARD_MOVE_TIME)
     {
         Cell cell = MapData.GetCell(pos);
-        Vector3 pos2 = cell.transform.position + offset;
+        Vector3 cameraPos = cell.transform.position + offset;
         // The position is rounded to 0.01 world units, which is 1 pixel, so the camera rests on
         // whole-pixel positions.
-        pos2.x = Mathf.Round(pos2.x * 100f) / 100f;
-        pos2.y = Mathf.Round(pos2.y * 100f) / 100f;
+        cameraPos.x = Mathf.Round(cameraPos.x * 100f) / 100f;
+        cameraPos.y = Mathf.Round(cameraPos.y * 100f) / 100f;
         // The camera is kept at z = -5 so it sits in front of the board.
-        pos2.z = -5f;
+        cameraPos.z = -5f;
         if (animated)
         {
             // Any camera tween still running is cancelled so two moves never compete.
             LeanTween.cancel(_camera.gameObject);
-            LeanTween.move(_camera.gameObject, pos2, moveTime).setEase(LeanTweenType.easeInOutSine).setOnComplete(delegate
+            LeanTween.move(_camera.gameObject, cameraPos, moveTime).setEase(LeanTweenType.easeInOutSine).setOnComplete(delegate
             {
                 CameraMovedToBoard();
             });
@@ -645,14 +640,14 @@ public class MatchBoard : ZActionWorker
         else
         {
             LeanTween.cancel(_camera.gameObject);
-            _camera.transform.position = pos2;
+            _camera.transform.position = cameraPos;
             // A jump without animation still reports arrival, but only after 5 seconds.
             LeanTween.delayedCall(5f, () => {
                 CameraMovedToBoard();
             });
         }
         NeedSuperMapCameraDrawEvent(true);
-        SetBoardValue(BoardValueType.BVT_CameraMoves, (!animated) ? 0 : 1, moveTime, pos);
+        SetBoardValue(BoardValueType.BVT_CameraMoves, animated ? 1 : 0, moveTime, pos);
     }
     private void CameraMovedToBoard()
     {
@@ -687,27 +682,27 @@ public class MatchBoard : ZActionWorker
         {
             return false;
         }
-        bool flag = MatchCore.CanSwap(this, cell1, cell2);
-        if (flag)
+        bool canSwap = MatchCore.CanSwap(this, cell1, cell2);
+        if (canSwap)
         {
             // Normal boards need moves left. Challenge, battle and cave boards allow swaps
             // whatever the move count.
             if (MatchBoardData.MoveCount > 0 || MatchBoardData.ActiveAreaData.BoardType == BoardType.Challenge || MatchBoardData.ActiveAreaData.BoardType == BoardType.Battle || MatchBoardData.ActiveAreaData.BoardType == BoardType.Cave)
             {
-                _lastSelCel = cell1.BoardPos;
+                _lastSelCell = cell1.BoardPos;
                 // The chips are swapped as a trial to test for a match and then swapped back. The
                 // animated CCellSwapAction performs the real swap.
                 ChipType chipType = cell1.ChipType;
                 cell1.ChipType = cell2.ChipType;
                 cell2.ChipType = chipType;
-                List<Cell> list = new List<Cell>();
-                MatchCore.GetMachedCells(this, list, true);
+                List<Cell> matchedCells = new List<Cell>();
+                MatchCore.GetMachedCells(this, matchedCells, true);
                 chipType = cell1.ChipType;
                 cell1.ChipType = cell2.ChipType;
                 cell2.ChipType = chipType;
-                bool flag2 = list.Exists((Cell c) => c.GetUniqueId() == cell1.GetUniqueId()) || list.Exists((Cell c) => c.GetUniqueId() == cell2.GetUniqueId());
-                bool flag3 = cell1.IsGlowingChip() || cell2.IsGlowingChip();
-                if (flag3)
+                bool swappedCellMatched = matchedCells.Exists((Cell c) => c.GetUniqueId() == cell1.GetUniqueId()) || matchedCells.Exists((Cell c) => c.GetUniqueId() == cell2.GetUniqueId());
+                bool glowingSwapped = cell1.IsGlowingChip() || cell2.IsGlowingChip();
+                if (glowingSwapped)
                 {
                     if (cell1.IsGlowingChip())
                     {
@@ -721,7 +716,7 @@ public class MatchBoard : ZActionWorker
                 ZAction action = null;
                 // A swap with no match involving the swapped cells, and no glowing chip, plays as
                 // a swap that reverts and uses no move.
-                if ((list.Count == 0 || !flag2) && !flag3)
+                if ((matchedCells.Count == 0 || !swappedCellMatched) && !glowingSwapped)
                 {
                     action = new CCellSwapAction(this, cell1, cell2, true, true);
                 }
@@ -742,11 +737,11 @@ public class MatchBoard : ZActionWorker
                             _playerMadeMoveInBattle = true;
                         }
                     }
-                    if (list.Contains(cell1))
+                    if (matchedCells.Contains(cell1))
                     {
                         JustSwapedCells.Add(cell1);
                     }
-                    if (list.Contains(cell2))
+                    if (matchedCells.Contains(cell2))
                     {
                         JustSwapedCells.Add(cell2);
                     }
@@ -756,19 +751,20 @@ public class MatchBoard : ZActionWorker
                         // is then trimmed, newest first, to the latest entries whose summed gaps
                         // stay within 5 s. Index 0 is never added, so the oldest kept gap is not
                         // counted.
-                        float item = _makeXMatchesIn5SecondsCurrent;
+                        float secondsSincePrevious = _makeXMatchesIn5SecondsCurrent;
                         _makeXMatchesIn5SecondsCurrent = 0f;
-                        _makeXMatchesIn5SecondsTimes.Add(item);
-                        float num = 0f;
-                        for (int num2 = _makeXMatchesIn5SecondsTimes.Count - 1; num2 > 0; num2--)
+                        _makeXMatchesIn5SecondsTimes.Add(secondsSincePrevious);
+                        float summedGaps = 0f;
+                        for (int i = _makeXMatchesIn5SecondsTimes.Count - 1; i > 0; i--)
                         {
-                            num += _makeXMatchesIn5SecondsTimes[num2];
-                            if (num > 5f)
+                            summedGaps += _makeXMatchesIn5SecondsTimes[i];
+                            if (summedGaps > 5f)
                             {
-                                for (int num3 = num2 - 1; num3 >= 0; num3--)
+                                for (int j = i - 1; j >= 0; j--)
                                 {
-                                    _makeXMatchesIn5SecondsTimes.RemoveAt(num3);
+                                    _makeXMatchesIn5SecondsTimes.RemoveAt(j);
                                 }
+
                                 break;
                             }
                         }
@@ -959,9 +955,9 @@ public class MatchBoard : ZActionWorker
     }
     public void OnMatch(RefreshType type, BoardPos lastCell, List<Cell> aDellCell)
     {
-        foreach (IBoardStrategy current in _strategiesList)
+        foreach (IBoardStrategy strategy in _strategiesList)
         {
-            current.OnMatch(this, type, lastCell, aDellCell);
+            strategy.OnMatch(this, type, lastCell, aDellCell);
         }
         _cascadeCounter++;
         // The sound rises with the cascade depth and stops rising at match_create_8.
@@ -985,8 +981,8 @@ public class MatchBoard : ZActionWorker
         _finishBoardCommand = finishCommand;
         // Finishing happens in two stages. First the level enters BlowingAllBeforeFinish and sets
         // off any remaining bombs or amphoras. Refresh calls this method again once none are left.
-        bool flag = MatchCore.IsFieldContainsBombsOrAmphoras(this);
-        if (BoardState == GameBoardState.GBS_BlowingAllBeforeFinish && !flag)
+        bool hasBombs = MatchCore.IsFieldContainsBombsOrAmphoras(this);
+        if (BoardState == GameBoardState.GBS_BlowingAllBeforeFinish && !hasBombs)
         {
             MatchBoardData.CheckBadge(this, true);
             PauseType = BoardPauseType.BPT_Input;
@@ -1005,7 +1001,7 @@ public class MatchBoard : ZActionWorker
             BoardState = GameBoardState.GBS_BlowingAllBeforeFinish;
             Singleton<GameManager>.Instance.Player.LastLevelWinTrigger = true;
             PauseType = BoardPauseType.BPT_Input;
-            if (flag)
+            if (hasBombs)
             {
                 MatchCore.BlowAllBombsBeforeFinish(this);
             }
@@ -1022,9 +1018,9 @@ public class MatchBoard : ZActionWorker
         // Normal boards reshuffle only the active rect. Other board types reshuffle the whole map.
         if (MatchBoardData.ActiveAreaData.BoardType == BoardType.Normal)
         {
-            for (int i = (int)ActiveRect.x; (float)i < ActiveRect.z; i++)
+            for (int i = (int)ActiveRect.x; i < ActiveRect.z; i++)
             {
-                for (int j = (int)ActiveRect.y; (float)j < ActiveRect.w; j++)
+                for (int j = (int)ActiveRect.y; j < ActiveRect.w; j++)
                 {
                     GenerateNewChipForReshuffle(i, j);
                 }
@@ -1032,38 +1028,32 @@ public class MatchBoard : ZActionWorker
         }
         else
         {
-            for (int k = 0; (float)k < BoardSize.y; k++)
+            for (int y = 0; y < BoardSize.y; y++)
             {
-                for (int l = 0; (float)l < BoardSize.x; l++)
+                for (int x = 0; x < BoardSize.x; x++)
                 {
-                    GenerateNewChipForReshuffle(l, k);
+                    GenerateNewChipForReshuffle(x, y);
                 }
             }
         }
     }
     public void Reshuffle()
     {
-        bool flag = false;
-        int num = 0;
+        bool tooFewMatches = false;
+        int tries = 0;
         // The board is reshuffled until at least 2 matchable cells exist, giving up after 5 tries.
         do
         {
             ReshuffleChips();
             List<Cell> aDellCell = new List<Cell>();
-			Vector4 rect;
-			rect = new Vector4 ();
-			rect.x = ActiveRect.x;
-			rect.y = ActiveRect.y;
-			rect.w = ActiveRect.w;
-			rect.z = ActiveRect.z;
-            MatchCore.GetCanMatch(this, aDellCell, rect,false);
-            flag = aDellCell.Count < 2;
-            num++;
+            MatchCore.GetCanMatch(this, aDellCell, ActiveRect, false);
+            tooFewMatches = aDellCell.Count < 2;
+            tries++;
         }
-        while (flag && num < 5);
-        for (int y = (int)ActiveRect.y; (float)y < ActiveRect.w; y++)
+        while (tooFewMatches && tries < 5);
+        for (int y = (int)ActiveRect.y; y < ActiveRect.w; y++)
         {
-            for (int x = (int)ActiveRect.x; (float)x < ActiveRect.z; x++)
+            for (int x = (int)ActiveRect.x; x < ActiveRect.z; x++)
             {
                 Cell cell = GetCell(x, y);
                 if (cell != null && cell.IsChip() && (cell.CellType == CellType.CT_Normal || cell.CellType == CellType.CT_Obstacle) && !cell.IsGem() && !cell.IsGemBlockerKey() && cell.ChipGameObject != null)
@@ -1088,23 +1078,23 @@ public class MatchBoard : ZActionWorker
         // Refresh works on one area by making it active for a moment. The real active area is
         // restored at the end, so a refresh of another area leaves the camera state unchanged.
         int activeArea = MatchBoardData.ActiveArea;
-        bool flag = areaBoard == activeArea;
+        bool isActiveArea = areaBoard == activeArea;
         MatchBoardData.ActiveArea = areaBoard;
         RecalcActiveArea();
-        List<Cell> list = new List<Cell>();
+        List<Cell> matchedCells = new List<Cell>();
         if (MatchCore != null)
         {
-            MatchCore.CheckBoard(this, list);
+            MatchCore.CheckBoard(this, matchedCells);
         }
-        if (list.Count > 0)
+        if (matchedCells.Count > 0)
         {
-            OnMatch(RefreshType, _lastSelCel, list);
+            OnMatch(RefreshType, _lastSelCell, matchedCells);
             if (RefreshType == RefreshType.RT_Humman)
             {
                 MatchHandled = true;
             }
         }
-        else if (FallCellAction.FallCount == 0 && flag)
+        else if (FallCellAction.FallCount == 0 && isActiveArea)
         {
             MatchBoardData.CheckBadge(this, true);
             BadgeStatistic badgeStatistic = MatchBoardData.ActiveAreaData.BadgeStatistic;
@@ -1185,19 +1175,19 @@ public class MatchBoard : ZActionWorker
             }
             if (MatchBoardData.ActiveAreaData.BoardType == BoardType.Challenge)
             {
-                bool flag2 = true;
-                for (int i = (int)ActiveRect.x; i < ActiveRect.z && flag2; i++)
+                bool noChipsLeft = true;
+                for (int i = (int)ActiveRect.x; i < ActiveRect.z && noChipsLeft; i++)
                 {
-                    for (int j = (int)ActiveRect.y; j < ActiveRect.w && flag2; j++)
+                    for (int j = (int)ActiveRect.y; j < ActiveRect.w && noChipsLeft; j++)
                     {
                         Cell cell = GetCell(i, j);
                         if (cell != null && cell.IsChip())
                         {
-                            flag2 = false;
+                            noChipsLeft = false;
                         }
                     }
                 }
-                if (flag2)
+                if (noChipsLeft)
                 {
                     PauseType = BoardPauseType.BPT_Input;
                     BoardState = GameBoardState.GBS_Win;
@@ -1225,7 +1215,7 @@ public class MatchBoard : ZActionWorker
                 }
             }
         }
-        if (flag)
+        if (isActiveArea)
         {
             RefreshType = RefreshType.RT_None;
             // The fall count is recorded only for the active area, so the battle check compares it
@@ -1280,31 +1270,31 @@ public class MatchBoard : ZActionWorker
         }
         if (PauseType != BoardPauseType.BPT_Strategys)
         {
-            int num = MatchBoardData.ActiveArea;
+            int activeArea = MatchBoardData.ActiveArea;
             // The active area refreshes every frame while chips are falling, even if nothing
             // scheduled it.
-            if (!_refreshBoardSchedule.Contains(num) && FallCellAction.FallCount > 0)
+            if (!_refreshBoardSchedule.Contains(activeArea) && FallCellAction.FallCount > 0)
             {
-                Refresh(num);
+                Refresh(activeArea);
             }
-            foreach (int current in _refreshBoardSchedule)
+            foreach (int area in _refreshBoardSchedule)
             {
-                Refresh(current);
+                Refresh(area);
             }
             _refreshBoardSchedule.Clear();
             if (MatchCore != null)
             {
                 MatchCore.Update(this, dt);
             }
-            foreach (IBoardStrategy current2 in _strategiesList)
+            foreach (IBoardStrategy strategy in _strategiesList)
             {
-                current2.Update(this, dt);
+                strategy.Update(this, dt);
             }
-            for (int x = (int)ActiveRect.x; (float)x <= ActiveRect.z; x++)
+            for (int x = (int)ActiveRect.x; x <= ActiveRect.z; x++)
             {
                 // The row above the rect is included, and both bounds are inclusive, so chips
                 // entering from above still animate.
-                for (int y = (int)ActiveRect.y - 1; (float)y <= ActiveRect.w; y++)
+                for (int y = (int)ActiveRect.y - 1; y <= ActiveRect.w; y++)
                 {
                     Cell cell = GetCell(x, y);
                     if (cell != null)
@@ -1323,7 +1313,7 @@ public class MatchBoard : ZActionWorker
     public bool IsCellInActiveRect(Cell cell)
     {
         BoardPos boardPos = cell.BoardPos;
-        return (float)boardPos.x >= ActiveRect.x && (float)boardPos.x <= ActiveRect.z && (float)boardPos.y >= ActiveRect.y && (float)boardPos.y <= ActiveRect.w;
+        return boardPos.x >= ActiveRect.x && boardPos.x <= ActiveRect.z && boardPos.y >= ActiveRect.y && boardPos.y <= ActiveRect.w;
     }
     public void AddBoardStrategy(IBoardStrategy strategy)
     {
@@ -1364,9 +1354,9 @@ public class MatchBoard : ZActionWorker
     {
         return MatchCore.GetNextChipId(this, cell.BoardPos.x, cell.BoardPos.y, cell.AreaIndex);
     }
-    public ChipType GetCellId(int i1, int i2)
+    public ChipType GetCellId(int x, int y)
     {
-        Cell cell = GetCell(i1, i2);
+        Cell cell = GetCell(x, y);
         if (cell && cell.IsChip())
         {
             return cell.ChipType;
@@ -1416,10 +1406,11 @@ public class MatchBoard : ZActionWorker
     }
     public void SetBoardValue(BoardValueType type, int id, float value, BoardPos boardPos)
     {
-        foreach (IBoardStrategy current in _strategiesList)
+        foreach (IBoardStrategy strategy in _strategiesList)
         {
-            current.OnSetValue(this, type, id, value, boardPos);
+            strategy.OnSetValue(this, type, id, value, boardPos);
         }
+
     }
     public bool SetSelectCell(Cell cell)
     {
@@ -1474,16 +1465,16 @@ public class MatchBoard : ZActionWorker
     private void ShowHintForTutor8()
     {
         Cell cell = GetCell(Consts.TUTOR_8_CELL_X, Consts.TUTOR_8_CELL_Y);
-        GameObject gameObject = MatchAnimFabrik.InstantiateBoardEffect("BaseTile_tutor_8_outlinr", cell.gameObject);
-        gameObject.name = "tutor_8_effect";
+        GameObject effect = MatchAnimFabrik.InstantiateBoardEffect("BaseTile_tutor_8_outlinr", cell.gameObject);
+        effect.name = "tutor_8_effect";
     }
     private void HideHintForTutor8()
     {
         Cell cell = GetCell(Consts.TUTOR_8_CELL_X, Consts.TUTOR_8_CELL_Y);
-        Transform transform = cell.transform.Find("tutor_8_effect");
-        if (transform != null)
+        Transform effect = cell.transform.Find("tutor_8_effect");
+        if (effect != null)
         {
-            UnityEngine.Object.Destroy(transform.gameObject);
+            UnityEngine.Object.Destroy(effect.gameObject);
         }
     }
     private bool _tutor51Showed;
@@ -1499,9 +1490,9 @@ public class MatchBoard : ZActionWorker
     public void UpdateAnimationsShowing()
     {
         bool showAnimations = Singleton<GameManager>.Instance.Player.ShowAnimations;
-        for (int i = 0; (float)i < BoardSize.y; i++)
+        for (int i = 0; i < BoardSize.y; i++)
         {
-            for (int j = 0; (float)j < BoardSize.x; j++)
+            for (int j = 0; j < BoardSize.x; j++)
             {
                 Cell cell = MapData.GetCell(j, i);
                 if (cell.AreaIndex >= 0 && cell.IsChip())
@@ -1514,32 +1505,32 @@ public class MatchBoard : ZActionWorker
     public bool IsClearedAll(bool global)
     {
         // A global clear also requires the cave to have been visited or completed.
-        bool flag = MatchBoardData.BadgeStatistic.CaveState == ECaveState.Visited || MatchBoardData.BadgeStatistic.CaveState == ECaveState.Completed;
-        if (global && !flag)
+        bool caveVisited = MatchBoardData.BadgeStatistic.CaveState == ECaveState.Visited || MatchBoardData.BadgeStatistic.CaveState == ECaveState.Completed;
+        if (global && !caveVisited)
         {
             return false;
         }
         if (global)
         {
-            bool flag2 = true;
-            foreach (KeyValuePair<int, FieldAreaData> current in MatchBoardData.AreaData)
+            bool allCleared = true;
+            foreach (KeyValuePair<int, FieldAreaData> area in MatchBoardData.AreaData)
             {
-                if (current.Value.BoardType == BoardType.Battle)
+                if (area.Value.BoardType == BoardType.Battle)
                 {
-                    if (!current.Value.BattleData.Finished)
+                    if (!area.Value.BattleData.Finished)
                     {
-                        flag2 = false;
+                        allCleared = false;
                     }
                 }
-                else if (current.Value.BoardType != BoardType.Cave && !current.Value.BadgeStatistic.AllCleared)
+                else if (area.Value.BoardType != BoardType.Cave && !area.Value.BadgeStatistic.AllCleared)
                 {
-                    flag2 = false;
+                    allCleared = false;
                     break;
                 }
             }
-            return flag2;
+            return allCleared;
         }
-        bool flag3 = MatchBoardData.BadgeStatistic.CaveState == ECaveState.Completed;
+        bool caveCompleted = MatchBoardData.BadgeStatistic.CaveState == ECaveState.Completed;
         Vector4 activeRect = ActiveRect;
         for (int j = (int)activeRect.y + 1; j < activeRect.w; j++)
         {
@@ -1548,7 +1539,7 @@ public class MatchBoard : ZActionWorker
                 var cell = GetCell(i, j);
                 if (cell != null)
                 {
-                    if (!flag3 && cell.CellType == CellType.CT_SecretCaveEntrance)
+                    if (!caveCompleted && cell.CellType == CellType.CT_SecretCaveEntrance)
                     {
                         return false;
                     }
@@ -1609,14 +1600,14 @@ public class MatchBoard : ZActionWorker
 
     private void OnTutorSignalEvent(EventData e)
     {
-        int num = (int)e.Data["id"];
+        int id = (int)e.Data["id"];
         // Only signal id -42 carries arrow requests.
-        if (num != -42)
+        if (id != -42)
         {
             return;
         }
-        string text = (string)e.Data["arrow_to"];
-        if (text == "39")
+        string arrowTo = (string)e.Data["arrow_to"];
+        if (arrowTo == "39")
         {
             if (_arrowAtIce_39 == null)
             {
@@ -1632,7 +1623,7 @@ public class MatchBoard : ZActionWorker
             }
             _arrowAtIce_39.ShowArrow();
         }
-        else if (text == "42")
+        else if (arrowTo == "42")
         {
             if (_arrowAtWeb_42 == null)
             {
@@ -1647,7 +1638,7 @@ public class MatchBoard : ZActionWorker
             }
             _arrowAtWeb_42.ShowArrow();
         } 
-        else if (text == "45")
+        else if (arrowTo == "45")
         {
             if (_arrowAtBlocker_45 == null)
             {
@@ -1662,7 +1653,7 @@ public class MatchBoard : ZActionWorker
             }
             _arrowAtBlocker_45.ShowArrow();
         }
-        else if (text == "48")
+        else if (arrowTo == "48")
         {
             if (_arrowAtFog_48 == null)
             {
@@ -1677,7 +1668,8 @@ public class MatchBoard : ZActionWorker
             }
             _arrowAtFog_48.ShowArrow();
         }
-        else if (text == "49")
+        else if (arrowTo == "49")
+
         {
             if (_arrowAtGrid_49 == null)
             {
