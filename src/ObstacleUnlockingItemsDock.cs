@@ -80,17 +80,17 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
         {
             foreach (string itemSTR in Singleton<GameManager>.Instance.Player.SavedLevelData.CollectedOBItems)
             {
-                EventData obstacleCollectedEeventData = new EventData("ObstacleItemCollectedEvent");
+                EventData obstacleCollectedEventData = new EventData("ObstacleItemCollectedEvent");
                 // Each saved item is replayed through the collected handler with no animation. The
                 // x and y values are placeholders for the start position, which this path ignores.
-                obstacleCollectedEeventData.Data["NoAnim"] = true;
-                obstacleCollectedEeventData.Data["itemName"] = itemSTR;
-                obstacleCollectedEeventData.Data["x"] = 0f;
-                obstacleCollectedEeventData.Data["y"] = 0f;
+                obstacleCollectedEventData.Data["NoAnim"] = true;
+                obstacleCollectedEventData.Data["itemName"] = itemSTR;
+                obstacleCollectedEventData.Data["x"] = 0f;
+                obstacleCollectedEventData.Data["y"] = 0f;
                 // Each saved entry adds one item to the player's count first, as the board does
                 // before a collected event, so the slot shows the count.
                 Singleton<GameManager>.Instance.Player.AddObstacleItem(GameData.GetInventoryItemFromString(itemSTR), true);
-                OnObstacleItemCollectedEvent(obstacleCollectedEeventData);
+                OnObstacleItemCollectedEvent(obstacleCollectedEventData);
 
             }
 
@@ -420,12 +420,11 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
             currentObstacle.transform.SetAsFirstSibling();
             Vector3 startPos = currentObstacle.GetComponent<RectTransform>().anchoredPosition3D;
 
-            int slceNum = i;
             // Same grid formula as CreateSlotForItem, so a slot moves to the cell it would get if
             // created at index i. Example: i = 5 gives column 5 / 4 = 1 and row 5 % 4 = 1, so x =
             // EFFECTS_FLY_OBSTACLE_WIDTH and y = _basePos.y - (_itemSlotHeight +
             // EFFECTS_FLY_OBSTACLE_DELTA_HEIGHT).
-            Vector3 endPos = new Vector3((slceNum / VERTICAL_SLOTS) * UIConsts.EFFECTS_FLY_OBSTACLE_WIDTH, _basePos.y - slceNum % VERTICAL_SLOTS * (_itemSlotHeight + UIConsts.EFFECTS_FLY_OBSTACLE_DELTA_HEIGHT), 0);
+            Vector3 endPos = new Vector3((i / VERTICAL_SLOTS) * UIConsts.EFFECTS_FLY_OBSTACLE_WIDTH, _basePos.y - i % VERTICAL_SLOTS * (_itemSlotHeight + UIConsts.EFFECTS_FLY_OBSTACLE_DELTA_HEIGHT), 0);
 
             LeanTween.value(currentObstacle, startPos, endPos, UIConsts.EFFECTS_RELOCATION_OBSTACLE_TWEEN_TIME)
                      .setEase(UIConsts.EFFECTS_RELOCATION_OBSTACLE_EASE)
@@ -456,38 +455,38 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
     private void CreateSlotForItem(string itemName)
     {
 
-        var obContainter = (GameObject)Instantiate(Resources.Load("Prefabs/UI/match_3_main_menu/ObstacleUnlockingItemsContainer"));
-        obContainter.name = "ObstacleSlot_" + itemName;
-        obContainter.transform.SetParent(_dock.transform, false);
+        var obContainer = (GameObject)Instantiate(Resources.Load("Prefabs/UI/match_3_main_menu/ObstacleUnlockingItemsContainer"));
+        obContainer.name = "ObstacleSlot_" + itemName;
+        obContainer.transform.SetParent(_dock.transform, false);
 
         // A new slot always starts showing a count of 1. Higher counts are set later by the
         // collected handler.
-        obContainter.GetComponent<ObstacleItemSlotController>().SetCount(1);
+        obContainer.GetComponent<ObstacleItemSlotController>().SetCount(1);
 
         // Slot size is taken from the prefab each time a slot is created. Layout code relies on at
         // least one slot having been made.
-        _itemSlotWidth = obContainter.GetComponent<RectTransform>().rect.width;
-        _itemSlotHeight = obContainter.GetComponent<RectTransform>().rect.height;
+        _itemSlotWidth = obContainer.GetComponent<RectTransform>().rect.width;
+        _itemSlotHeight = obContainer.GetComponent<RectTransform>().rect.height;
 
-        float halfSlot = _itemSlotHeight;
         // Read before the Add below, so this is the new slot's zero-based index.
-        int slceNum = _ObstacleUnlockingItemsContainerList.Count;
-        // Uses the full slot height as halfSlot. Example: dock height 400 and slot height 80 give
-        // a base y of 200 - 40 = 160.
-        _basePos = new Vector2(0, (_dockHeight / 2 - halfSlot / 2));
-        // Slots fill top to bottom in columns of VERTICAL_SLOTS. The column is slceNum / 4 and the
-        // row is slceNum % 4. Example: the fifth slot (slceNum 4) starts column 1 at the top row.
-        obContainter.GetComponent<RectTransform>().anchoredPosition3D = new Vector3((slceNum / VERTICAL_SLOTS) * UIConsts.EFFECTS_FLY_OBSTACLE_WIDTH, _basePos.y - (slceNum % VERTICAL_SLOTS * (_itemSlotHeight + UIConsts.EFFECTS_FLY_OBSTACLE_DELTA_HEIGHT)), 0);
-        obContainter.transform.localScale = new Vector3(1, 1, 1);
+        int slotIndex = _ObstacleUnlockingItemsContainerList.Count;
+        // The first slot's centre sits half a slot below the dock's top edge. Example: dock height
+        // 400 and slot height 80 give a base y of 200 - 40 = 160.
+        _basePos = new Vector2(0, (_dockHeight / 2 - _itemSlotHeight / 2));
+        // Slots fill top to bottom in columns of VERTICAL_SLOTS. The column is slotIndex / 4 and the
+        // row is slotIndex % 4. Example: the fifth slot (slotIndex 4) starts column 1 at the top row.
+        obContainer.GetComponent<RectTransform>().anchoredPosition3D = new Vector3((slotIndex / VERTICAL_SLOTS) * UIConsts.EFFECTS_FLY_OBSTACLE_WIDTH, _basePos.y - (slotIndex % VERTICAL_SLOTS * (_itemSlotHeight + UIConsts.EFFECTS_FLY_OBSTACLE_DELTA_HEIGHT)), 0);
 
-        _ObstacleUnlockingItemsContainerList.Add(itemName, obContainter);
+        obContainer.transform.localScale = new Vector3(1, 1, 1);
+
+        _ObstacleUnlockingItemsContainerList.Add(itemName, obContainer);
         _obstaclesKeysList.Add(itemName);
 
 
 
         // Tutorial checks run three seconds after the slot appears, so the arrow's parent slot has
         // settled in the dock by then.
-        LeanTween.delayedCall(3, ()=>CheckTutors(obContainter, itemName));
+        LeanTween.delayedCall(3, ()=>CheckTutors(obContainer, itemName));
     }
 
 
