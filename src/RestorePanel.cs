@@ -27,14 +27,14 @@ public class RestorePanel : MonoBehaviour {
 	private UpgradeItem _upgradeOver;
 	private UpgradeItem _upgradeClicked;
 	public static bool InUnchaining = false;
-	private int _inIopening;
+	private int _pendingUnlocks;
 
 	private ArrowScript _arrow;
 
 	public GameObject BuyButton;
 
 	private void Awake () {
-		_inIopening = 0;
+		_pendingUnlocks = 0;
 
 		BuyButton.SetActive (false);
 
@@ -225,7 +225,7 @@ public class RestorePanel : MonoBehaviour {
 	private string upgradeOverTemp = string.Empty;
 
 	public void OnNormalItemEnterTemp(Object obj) {
-		TempUpgradesViewButton vb = (TempUpgradesViewButton)(object)obj;
+		TempUpgradesViewButton vb = (TempUpgradesViewButton)obj;
 		int index = vb.Number;
 		string upgradeName = _upgradesOrder [index];
 		upgradeOverTemp = upgradeName;
@@ -267,7 +267,7 @@ public class RestorePanel : MonoBehaviour {
 	}
 
 	public void OnNormalItemClicked(Object obj) {
-		UpgradeItem item = (UpgradeItem)(object)obj;
+		UpgradeItem item = (UpgradeItem)obj;
 		// Bought cards cannot be selected; clicking the selected card again deselects it.
 		if (item.Upgraded)
 			return;
@@ -340,7 +340,7 @@ public class RestorePanel : MonoBehaviour {
 	}
 
 	private void UnsetPauseAndCatcher(){
-		_inIopening--;
+		_pendingUnlocks--;
 
 		TryUnchainNextUpgrades();
 	}
@@ -361,7 +361,7 @@ public class RestorePanel : MonoBehaviour {
 		event1.Data ["replay"] = true;
 		Singleton<GameManager>.Instance.EventManager.CallOnBuyUpgradeVariantEvent (event1);
 
-		_inIopening++;
+		_pendingUnlocks++;
 		Invoke("UnsetPauseAndCatcher", 6f);
 	}
 
@@ -408,7 +408,7 @@ public class RestorePanel : MonoBehaviour {
 
 		// Counts pending purchase animations; UnsetPauseAndCatcher decrements it after the delay
 		// and only at zero may the next batch unchain.
-		_inIopening++;
+		_pendingUnlocks++;
 		if(final)
 			Invoke("UnsetPauseAndCatcher", 6f);
 		else
@@ -429,11 +429,11 @@ public class RestorePanel : MonoBehaviour {
 	/// (count of owned equals UnchainedUpgrades); otherwise it just releases the input lock.
 	/// </summary>
 	public void TryUnchainNextUpgrades() {
-		if (_inIopening > 0)
+		if (_pendingUnlocks > 0)
 			return;
 		_scrollToItem = Singleton<GameManager>.Instance.Player.UnchainedUpgrades;
 		int count = Singleton<GameManager>.Instance.GameData.UpgradesList.Count;
-		if (_scrollToItem == (count)) {
+		if (_scrollToItem == count) {
 			InUnchaining = false;
 			return;
 		} else {
@@ -518,8 +518,8 @@ public class RestorePanel : MonoBehaviour {
 		// ITEMS_ON_PANEL.
 		for (int i = 0; i <= _upgradesOrder.Count - 1 - ITEMS_ON_PANEL; i++) {
 			if (Singleton<GameManager>.Instance.Player.Upgrades[_upgradesOrder [i]] < 1) {
-				int result = i/ITEMS_ON_PANEL*ITEMS_ON_PANEL;
-				return result;
+				return i/ITEMS_ON_PANEL*ITEMS_ON_PANEL;
+
 			}
 		}
 
