@@ -43,7 +43,7 @@ public class FinleyWindowUIController : BaseUIController
 		
         // _isDialog is already true here, but clicks do nothing until the first voice coroutine
         // sets _canClick after its delay.
-        Invoke(("StartDialogs"), 0.5f);
+        Invoke("StartDialogs", 0.5f);
 
         _aSource.volume = Singleton<GameManager>.Instance.Settings.User.VoiceVolume;
 
@@ -186,7 +186,7 @@ public class FinleyWindowUIController : BaseUIController
 			_isDialog = false;
 		}
 
-		Invoke(("ShowNextSpeech"), delay);
+		Invoke("ShowNextSpeech", delay);
 	}
 
 	#endregion

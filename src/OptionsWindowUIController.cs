@@ -78,7 +78,7 @@ public class OptionsWindowUIController : BaseUIController {
         CheckboxSkipMinigames = HelperFunctions.GetChildGameObject(options_window, "Checkbox_SkipMinigames").GetComponent<Toggle>();
         CheckboxSkipMinigames.onValueChanged.AddListener(OnSkipMinigamesValueChanged);
 
-        ModeButton = HelperFunctions.GetChildGameObject(options_window, "ModeButton").gameObject;
+        ModeButton = HelperFunctions.GetChildGameObject(options_window, "ModeButton");
 
         ReInit();
         // A window that is not Dynamic starts hidden. Refill still runs below, so the controls
@@ -225,7 +225,7 @@ public class OptionsWindowUIController : BaseUIController {
             e.Data["parameter"] = string.Empty;
             GameManager.Instance.EventManager.CallOnOpenFormNeededEvent(e);
         } else {
-            bool relaxed = (!GameManager.Instance.Player.RelaxedMode);
+            bool relaxed = !GameManager.Instance.Player.RelaxedMode;
 
             GameManager.Instance.Player.RelaxedMode = relaxed;
             // Setting isOn keeps the toggle in line with the player flag; this toggle has no
@@ -239,14 +239,13 @@ public class OptionsWindowUIController : BaseUIController {
     }
 
     private void OnAnimationsValueChanged(bool value) {
-        bool animations = value;
-        GameManager.Instance.Settings.User.ShowAnimations = animations;
+        GameManager.Instance.Settings.User.ShowAnimations = value;
 
         // Animations are saved in every scene, but the running board is only told when the scene
         // is "match3".
         if(_currentScene == "match3") {
             EventData e = new EventData("OnUpdateAnimationsShowing");
-            e.Data["s"] = animations;
+            e.Data["s"] = value;
             GameManager.Instance.EventManager.CallOnUpdateAnimationsShowing(e);
         }
     }
@@ -261,8 +260,8 @@ public class OptionsWindowUIController : BaseUIController {
         Object resource_popup = Resources.Load("Prefabs/UI/options_window/AutosizedPopup");
         Transform parent = transform;
 
-        GameObject ModeButton_go = ModeButton;
-        PopupTrigger pt1 = ModeButton_go.AddComponent<PopupTrigger>();
+        PopupTrigger pt1 = ModeButton.AddComponent<PopupTrigger>();
+
         pt1.SetPopupPrefab(resource_popup);
         pt1.SetParentForPopup(parent);
         pt1.SetTextId("RelaxedModePopup");
