@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class SmallJobsTests : GameTest
+public class SmallScriptsTests : GameTest
 {
     [Fact]
     public void HudShowsLevelAndOpensLevelList()
