@@ -292,7 +292,6 @@ public class MatchBoard : ZActionWorker
             }
         }
 
-
         // If no intro is pending, or only an outro is, the code waits for the intro/outro event.
         // Otherwise it continues straight away.
         if (Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.NotNeeded || Singleton<GameManager>.Instance.Player.IntroOutroState == EIntroOutroState.OutroNeeded)
@@ -512,7 +511,6 @@ public class MatchBoard : ZActionWorker
         }
         // When 3 or fewer level tiles remain, each of them gets a particle hint once per level.
         if (checkLevelTileOnly && levelTilesLeft <= 3 && !MatchBoardData.AddedLastLevelTilesHint)
-
         {
             MatchBoardData.AddedLastLevelTilesHint = true;
             for (int i = 0; i < BoardSize.x; i++)
@@ -764,7 +762,6 @@ public class MatchBoard : ZActionWorker
                                 {
                                     _makeXMatchesIn5SecondsTimes.RemoveAt(j);
                                 }
-
                                 break;
                             }
                         }
@@ -1410,7 +1407,6 @@ public class MatchBoard : ZActionWorker
         {
             strategy.OnSetValue(this, type, id, value, boardPos);
         }
-
     }
     public bool SetSelectCell(Cell cell)
     {
@@ -1669,7 +1665,6 @@ public class MatchBoard : ZActionWorker
             _arrowAtFog_48.ShowArrow();
         }
         else if (arrowTo == "49")
-
         {
             if (_arrowAtGrid_49 == null)
             {

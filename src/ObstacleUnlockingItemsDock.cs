@@ -473,10 +473,10 @@ public class ObstacleUnlockingItemsDock : MonoBehaviour
         // The first slot's centre sits half a slot below the dock's top edge. Example: dock height
         // 400 and slot height 80 give a base y of 200 - 40 = 160.
         _basePos = new Vector2(0, (_dockHeight / 2 - _itemSlotHeight / 2));
-        // Slots fill top to bottom in columns of VERTICAL_SLOTS. The column is slotIndex / 4 and the
-        // row is slotIndex % 4. Example: the fifth slot (slotIndex 4) starts column 1 at the top row.
+        // Slots fill top to bottom in columns of VERTICAL_SLOTS. The column is slotIndex / 4 and
+        // the row is slotIndex % 4. Example: the fifth slot (slotIndex 4) starts column 1 at the
+        // top row.
         obContainer.GetComponent<RectTransform>().anchoredPosition3D = new Vector3((slotIndex / VERTICAL_SLOTS) * UIConsts.EFFECTS_FLY_OBSTACLE_WIDTH, _basePos.y - (slotIndex % VERTICAL_SLOTS * (_itemSlotHeight + UIConsts.EFFECTS_FLY_OBSTACLE_DELTA_HEIGHT)), 0);
-
         obContainer.transform.localScale = new Vector3(1, 1, 1);
 
         _ObstacleUnlockingItemsContainerList.Add(itemName, obContainer);

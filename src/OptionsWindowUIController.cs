@@ -261,7 +261,6 @@ public class OptionsWindowUIController : BaseUIController {
         Transform parent = transform;
 
         PopupTrigger pt1 = ModeButton.AddComponent<PopupTrigger>();
-
         pt1.SetPopupPrefab(resource_popup);
         pt1.SetParentForPopup(parent);
         pt1.SetTextId("RelaxedModePopup");

@@ -519,7 +519,6 @@ public class RestorePanel : MonoBehaviour {
 		for (int i = 0; i <= _upgradesOrder.Count - 1 - ITEMS_ON_PANEL; i++) {
 			if (Singleton<GameManager>.Instance.Player.Upgrades[_upgradesOrder [i]] < 1) {
 				return i/ITEMS_ON_PANEL*ITEMS_ON_PANEL;
-
 			}
 		}
 
